@@ -1,0 +1,9 @@
+namespace MateOn
+{
+    public class FileTransferFormSP : System.Windows.Forms.Form
+    {
+        public FileTransferFormSP()
+        {
+        }
+    }
+}
