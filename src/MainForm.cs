@@ -29,6 +29,7 @@ namespace MateOn
         public FileTransferForm fileTransferForm;
         public static bool OFFLINE_RESEARCH = false;
         public string defaultURL;
+        public string loginIP;
         public bool useDefaultConnect;
 
         public string id1;

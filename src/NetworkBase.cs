@@ -8,7 +8,8 @@ namespace MateOn
 {
     public class NetworkBase
     {
-        protected const string LOGIN_IP = "203.0.113.91";
+        // The default of the LoginIP setting in property.txt.
+        public const string LOGIN_IP = "203.0.113.91";
         protected const int LOGIN_PORT = 5004;
 
         public const string ERROR = "ERROR";

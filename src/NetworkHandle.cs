@@ -125,7 +125,7 @@ namespace MateOn
                 pw = pw.ToLower();
             try
             {
-                IPEndPoint ip = new IPEndPoint(IPAddress.Parse(LOGIN_IP), LOGIN_PORT);
+                IPEndPoint ip = new IPEndPoint(IPAddress.Parse(((MainForm)listener).loginIP), LOGIN_PORT);
                 client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 client.Connect(ip);

@@ -12,7 +12,7 @@ namespace MateOn.Util
         MainForm main = null;
 
         
-        int PROPERTY_COUNT = 9;
+        int PROPERTY_COUNT = 10;
         string[,] propertyList = new string[,] { 
             { "DefaultConnectURL", "http://updates.example/MateOn.dummy", string.Empty },
             { "UseDefaultConnect","true",string.Empty },
@@ -22,7 +22,8 @@ namespace MateOn.Util
             { "HowToFriendNameShow","3",string.Empty },
             { "HowToGrouping","1",string.Empty },
             { "SoundPlay","On",string.Empty },
-            { "FontSize","10",string.Empty }
+            { "FontSize","10",string.Empty },
+            { "LoginIP",NetworkBase.LOGIN_IP,string.Empty }
         };
         public PropertyHandle(MainForm main)
         {
@@ -39,6 +40,7 @@ namespace MateOn.Util
             main.howToFriendNameShow = int.Parse(propertyList[5, 2]);
             main.howToGrouping = int.Parse(propertyList[6, 2]);
             main.soundPlay = propertyList[7, 2].ToLower() == "on" ? true : false;
+            main.loginIP = propertyList[9, 2];
             //FontSize
             try
             {
@@ -61,6 +63,7 @@ namespace MateOn.Util
             propertyList[6, 2] = main.howToGrouping + "";
             propertyList[7, 2] = main.soundPlay ? "On" : "Off";
             propertyList[8, 2] = main.FontSize + "";
+            propertyList[9, 2] = main.loginIP;
         }
 
         public void LoadProperty()
