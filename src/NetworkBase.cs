@@ -274,6 +274,9 @@ namespace MateOn
             }
             catch (Exception ee)
             {
+                // Dispose sets bExitThread before it aborts this thread: not a network error.
+                if (bExitThread)
+                    return;
                 listener.NetworkEvent(ERROR, ERROR_NETWORK, true);
                 System.Windows.Forms.MessageBox.Show(ee.Message);
             }
@@ -306,6 +309,8 @@ namespace MateOn
             }
             catch (Exception ee)
             {
+                if (bExitThread)
+                    return;
                 if (listener != null)
                     listener.NetworkEvent(ERROR, ERROR_NETWORK, true);
 

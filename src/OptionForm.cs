@@ -105,7 +105,7 @@ namespace MateOn {
 			this.Menu = this.mainMenu1;
 			this.Name = "OptionForm";
 			this.Text = "MateOn 설정";
-			this.Activated += new System.EventHandler(this.OptionForm_Activated);
+			this.VisibleChanged += new System.EventHandler(this.OptionForm_VisibleChanged);
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.OptionForm_Closing);
 			this.ResumeLayout(false);
 		}
@@ -146,7 +146,9 @@ namespace MateOn {
 			Hide();
 		}
 
-		private void OptionForm_Activated(object sender, EventArgs e) {
+		private void OptionForm_VisibleChanged(object sender, EventArgs e) {
+			if (!Visible)
+				return;
 			nameShowComboBox.SelectedIndex = main.howToFriendNameShow;
 			groupingComboBox.SelectedIndex = main.howToGrouping;
 			soundCheckBox.Checked = main.soundPlay;
