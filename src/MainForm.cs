@@ -442,7 +442,8 @@ namespace MateOn
                                 node.Nodes.Remove(friend.node);
                             }
                             
-                            if (friend.status == 'O')
+                            // As in MakeFriendTree, every status but 'X' is online.
+                            if (friend.status != 'X')
                                 friendListView.Nodes[0].Nodes.Add(friend.node);
                             else if (friend.status == 'X' && friend.phone != "")
                                 friendListView.Nodes[1].Nodes.Add(friend.node);
