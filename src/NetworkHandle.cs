@@ -518,6 +518,7 @@ namespace MateOn
                         tmp = remainData.Split(' ');
                         SendFile.CURRENT_FILE.SetIPInfo(tmp[2]);
                         SendFile.CURRENT_FILE.SetDPCookie(tmp[3]);
+                        SendWithoutLine(socket, SendFile.CURRENT_FILE.GetRESCommand(trid++));
                     }
                     else if (receivedString.IndexOf("REQC RES") != -1)
                     {

@@ -108,7 +108,7 @@ namespace MateOn {
         private void Append(string str) {
             if (str == "")
                 return;
-            BeginInvoke(new EventHandler(timer1_Tick), new object[] { str });
+            BeginInvoke(new EventHandler(timer1_Tick), new object[] { str, EventArgs.Empty });
         }
         private void Initialize() {
             chatName = friend.GetShowName(main.howToFriendNameShow);

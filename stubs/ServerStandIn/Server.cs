@@ -186,7 +186,6 @@ namespace ServerStandIn
         private int Listen(int port, Action<Conn> serve)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             listeners.Add(listener);
             Thread accept = new Thread(delegate()
