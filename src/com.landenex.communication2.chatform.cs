@@ -336,11 +336,11 @@ namespace MateOn {
         private void sendTextBox_TextChanged(object sender, EventArgs e) {
             if (sendTextBox.Text == "")
                 return;
-            // A trailing newline means Enter was pressed. The last two characters, "\r\n", are cut
-            // off, so "hi\r\n" becomes "hi". Setting Text fires this handler again, but the text
-            // no longer ends in '\n'.
+            // A trailing newline means Enter was pressed. The newline ("\r\n", or "\n" where that is
+            // the platform's) is cut off, so "hi\r\n" becomes "hi". Setting Text fires this handler
+            // again, but the text no longer ends in '\n'.
             if (sendTextBox.Text[sendTextBox.Text.Length - 1] == '\n') {
-                sendTextBox.Text = sendTextBox.Text.Substring(0, sendTextBox.Text.Length - 2);
+                sendTextBox.Text = sendTextBox.Text.TrimEnd('\r', '\n');
                 sendButton_Click(null, null);
             }
         }

@@ -43,8 +43,9 @@ namespace MateOn.Tests
                         FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         if (text != null && f.Visible)
                         {
+                            // The first button: OK, or Yes where the box asks.
                             Messages.Add((string)text.GetValue(f));
-                            f.Close();
+                            Get<Button[]>(f, "buttons")[0].PerformClick();
                         }
                     }
                 };
@@ -195,6 +196,62 @@ namespace MateOn.Tests
         }
 
         /// <summary>The first line received (pumping the client meanwhile) that starts with prefix.</summary>
+        public string WaitFor(string prefix)
+        {
+            string found = null;
+            Harness.Pump(delegate
+            {
+                lock (received)
+                    found = received.Find(l => l.StartsWith(prefix));
+                return found != null;
+            }, 5000);
+            if (found != null)
+                lock (received)
+                    received.Remove(found);
+            return found;
+        }
+
+        public void Dispose() { conn.Close(); }
+    }
+
+    /// <summary>A chat connection written as plain protocol lines, as another user's.</summary>
+    public class RawChat : IDisposable
+    {
+        public Conn conn;
+        private List<string> received = new List<string>();
+
+        public RawChat(int port)
+        {
+            Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            s.Connect("127.0.0.1", port);
+            conn = new Conn(s);
+            Thread reader = new Thread(delegate()
+            {
+                try
+                {
+                    string line;
+                    while ((line = conn.ReadLine()) != null)
+                        lock (received)
+                            received.Add(line);
+                }
+                catch { }
+            });
+            reader.IsBackground = true;
+            reader.Start();
+        }
+
+        /// <summary>Enters the room of an INVT body ("INVT id ip port key") as this user.</summary>
+        public static RawChat Enter(string invite, string id, string nick, string name)
+        {
+            string[] f = invite.Substring(invite.IndexOf("INVT")).Split(' ');
+            RawChat chat = new RawChat(int.Parse(f[3]));
+            chat.Send("ENTR 1 " + id + " " + nick + " " + name + " " + f[4] + " UTF8 P");
+            chat.WaitFor("ENTR");
+            return chat;
+        }
+
+        public void Send(string line) { conn.Send(line + "\r\n"); }
+
         public string WaitFor(string prefix)
         {
             string found = null;

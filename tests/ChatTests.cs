@@ -1,0 +1,154 @@
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows.Forms;
+using MateOn.Entity;
+using ServerStandIn;
+using Xunit;
+
+namespace MateOn.Tests
+{
+    public class ChatTests
+    {
+        /// <summary>Alice (the client) asks online bob (plain lines) to chat, and bob enters.</summary>
+        static RawChat StartChat(Harness h, RawUser bob, Friend friend)
+        {
+            h.Tree.SelectedNode = friend.node;
+            Harness.Click(h.form, "chatMenu");
+            string invite = bob.WaitFor("CTOC 0 alice@nate.com");
+            Assert.Contains("\nINVT alice@nate.com 127.0.0.1 " + h.server.ChatPort + " ", invite);
+            return RawChat.Enter(invite, "bob@nate.com", "bob", "이두리");
+        }
+
+        static TextBox ChatText(Friend friend) { return Harness.Get<TextBox>(friend.chatForm, "chatTextBox"); }
+
+        static bool Shows(Friend friend, string line)
+        {
+            return Harness.Pump(() => friend.chatForm != null && ChatText(friend).Text.Contains(line + "\r\n"), 3000);
+        }
+
+        static void Type(Friend friend, string text)
+        {
+            Harness.Get<TextBox>(friend.chatForm, "sendTextBox").Text = text + Environment.NewLine;
+        }
+
+        [Fact]
+        public void ChatStartsFromTheMenuOrAnInvitationAndIsNotRequestedTwice()
+        {
+            using (Harness h = new Harness(true))
+            using (RawUser bob = new RawUser("bob@nate.com", "bob123", 'O'))
+            {
+                Assert.True(h.Login("alice", "alice123", 0));
+                Friend friend = Friend.GetFriendByID("bob@nate.com");
+                using (RawChat chat = StartChat(h, bob, friend))
+                {
+                    Assert.True(friend.chatForm.Visible);
+                    Assert.True(Shows(friend, "** 이두리님이 들어오셨습니다."));
+                    Harness.Click(h.form, "chatMenu");
+                    Assert.Null(bob.WaitFor("CTOC"));
+                    friend.chatForm.Close();
+                }
+
+                bob.Send("RESS 9");
+                string[] room = bob.WaitFor("RESS").Split(' ');
+                using (RawChat chat = new RawChat(int.Parse(room[3])))
+                {
+                    chat.Send("ENTR 1 bob@nate.com bob 이두리 " + room[4] + " UTF8 P");
+                    bob.SendCTOC("alice@nate.com", "INVT bob@nate.com 127.0.0.1 " + room[3] + " " + room[4]);
+                    Assert.Equal("JOIN 0 alice@nate.com 하나의%20하루 김하나", chat.WaitFor("JOIN"));
+                    Assert.True(Shows(friend, "** 이두리님이 들어오셨습니다."));
+                }
+            }
+        }
+
+        [Fact]
+        public void ChatIsRefusedForOfflineFriendsGroupsAndTheHiddenStatus()
+        {
+            using (Harness h = new Harness(true))
+            {
+                Assert.True(h.Login("alice", "alice123", 0));
+                h.Tree.SelectedNode = Friend.GetFriendByID("carol@lycos.co.kr").node;
+                Harness.Click(h.form, "chatMenu");
+                h.Tree.SelectedNode = h.Tree.Nodes[0];
+                Harness.Click(h.form, "chatMenu");
+                Harness.Click(h.form, "statusXmenu");
+                Assert.True(Harness.Pump(() => User.LoginUser.status == 'X', 3000));
+                Harness.Click(h.form, "chatMenu");
+                Assert.Equal(new[] { "온라인 사용자에게 신청하세요", "온라인 사용자에게 신청하세요", "현재 오프라인 표시로 로그인중입니다." }, Harness.Messages);
+            }
+        }
+
+        [Fact]
+        public void LinesGoBothWaysIntactAndTheChatIsListedAndMarked()
+        {
+            using (Harness h = new Harness(true))
+            using (RawUser bob = new RawUser("bob@nate.com", "bob123", 'O'))
+            {
+                Assert.True(h.Login("alice", "alice123", 0));
+                Friend friend = Friend.GetFriendByID("bob@nate.com");
+                using (RawChat chat = StartChat(h, bob, friend))
+                {
+                    Type(friend, "a b 100%");
+                    Assert.True(Shows(friend, "> a b 100%"));
+                    Assert.Equal("MESG 2 alice@nate.com MSG a%20b%20100%25", chat.WaitFor("MESG"));
+
+                    Assert.Equal("이두리", h.form.selectChatMenu.MenuItems[0].Text);
+                    Assert.False(friend.menu.Checked);
+                    chat.Send("MESG 2 MSG 안녕%20%25");
+                    Assert.True(Shows(friend, "< 안녕 %"));
+                    Assert.True(Harness.Pump(() => friend.menu.Checked, 2000));
+                }
+            }
+        }
+
+        [Fact]
+        public void ChatCommandsHelpListClearAndSave()
+        {
+            using (Harness h = new Harness(true))
+            using (RawUser bob = new RawUser("bob@nate.com", "bob123", 'O'))
+            {
+                Assert.True(h.Login("alice", "alice123", 0));
+                Friend friend = Friend.GetFriendByID("bob@nate.com");
+                using (RawChat chat = StartChat(h, bob, friend))
+                {
+                    Type(friend, "/?");
+                    Assert.True(Shows(friend, "/y or /ㅛ : 파일 받기 수락"));
+                    Type(friend, "/w");
+                    Assert.True(Shows(friend, "** 이두리 이두리 bob@nate.com"));
+                    Assert.True(Shows(friend, "** 총 1 명"));
+                    Assert.Null(chat.WaitFor("MESG"));
+
+                    string dir = Path.Combine(Harness.Dir, "chat");
+                    if (Directory.Exists(dir))
+                        Directory.Delete(dir, true);
+                    Type(friend, "/s");
+                    string saved = Directory.GetFiles(dir)[0];
+                    Assert.StartsWith("이두리_", Path.GetFileName(saved));
+                    Assert.Contains("** 총 1 명", File.ReadAllText(saved));
+                    Assert.EndsWith("에 저장하였습니다.", Harness.Messages[0]);
+
+                    Type(friend, "/c");
+                    Assert.Equal("", ChatText(friend).Text);
+                }
+            }
+        }
+
+        [Fact]
+        public void AFriendWhoLeftIsInvitedAgainByTheNextLine()
+        {
+            using (Harness h = new Harness(true))
+            using (RawUser bob = new RawUser("bob@nate.com", "bob123", 'O'))
+            {
+                Assert.True(h.Login("alice", "alice123", 0));
+                Friend friend = Friend.GetFriendByID("bob@nate.com");
+                StartChat(h, bob, friend).Dispose();
+                Assert.True(Shows(friend, "** 이두리님이 나가셨습니다."));
+
+                Type(friend, "still there?");
+                using (RawChat chat = RawChat.Enter(bob.WaitFor("CTOC 0 alice@nate.com"), "bob@nate.com", "bob", "이두리"))
+                    Assert.Equal("MESG 2 alice@nate.com MSG still%20there?", chat.WaitFor("MESG"));
+            }
+        }
+    }
+}
