@@ -628,7 +628,7 @@ namespace MateOn {
 			this.previewCheckBox.Size = new System.Drawing.Size(86, 21);
 			this.previewCheckBox.TabIndex = 3;
 			this.previewCheckBox.Text = "미리보기";
-			this.previewCheckBox.CheckStateChanged += new System.EventHandler(this.previewCheckBox_CheckStateChanged);
+			this.previewCheckBox.CheckedChanged += new System.EventHandler(this.previewCheckBox_CheckStateChanged);
 			// 
 			// remainLabel
 			// 

@@ -31,6 +31,8 @@ namespace MateOn.Tests
             {
                 server = new Server(Path.Combine(Dir, "accounts.txt"));
                 server.Start();
+                // As the start command's http_proxy does: the web pages go to the stand-in.
+                System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("127.0.0.1", server.WebPort);
             }
             if (closer == null)
             {
@@ -56,7 +58,7 @@ namespace MateOn.Tests
         public static void WriteProperty(string id1, string pw, int grouping)
         {
             File.WriteAllText(Path.Combine(Dir, "property.txt"),
-                "DefaultConnectURL : http://127.0.0.1:1/\r\nUseDefaultConnect : false\r\nID1 : " + id1 + "\r\nID2 : " + (id1 == "carol" ? "lycos.co.kr" : "nate.com")
+                "DefaultConnectURL : http://updates.example/MateOn.dummy\r\nUseDefaultConnect : false\r\nID1 : " + id1 + "\r\nID2 : " + (id1 == "carol" ? "lycos.co.kr" : "nate.com")
                 + "\r\nPW : " + pw + "\r\nHowToFriendNameShow : 0\r\nHowToGrouping : " + grouping + "\r\nSoundPlay : Off\r\nFontSize : 10\r\nLoginIP : 127.0.0.1\r\n");
         }
 

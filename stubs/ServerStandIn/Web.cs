@@ -12,6 +12,8 @@ namespace ServerStandIn
         public int WebPort;
         /// <summary>Each text message delivered: "to|from|sender id|text".</summary>
         public List<string> SentMessages = new List<string>();
+        /// <summary>Each request line that reached the pages.</summary>
+        public List<string> WebRequests = new List<string>();
         private Dictionary<string, string> webSessions = new Dictionary<string, string>();
 
         private void ServeWeb(Conn c)
@@ -19,6 +21,8 @@ namespace ServerStandIn
             string request = c.ReadLine();
             if (request == null)
                 return;
+            lock (state)
+                WebRequests.Add(request);
             int length = 0;
             string cookie = "", line;
             while ((line = c.ReadLine()) != null && line != "")
