@@ -65,6 +65,8 @@ namespace MateOn {
             Initialize();
 
             chattingList = new List<object>();
+            // Lines can arrive before the form is shown; BeginInvoke needs the window handle.
+            CreateHandle();
         }
 
         /// <summary>
