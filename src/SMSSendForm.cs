@@ -668,7 +668,7 @@ namespace MateOn {
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.AutoScroll = true;
-			this.ClientSize = new System.Drawing.Size(176, 180);
+			this.ClientSize = new System.Drawing.Size(240, 268);
 			this.Controls.Add(this.panel1);
 			this.Menu = this.mainMenu1;
 			this.Name = "SMSSendForm";
