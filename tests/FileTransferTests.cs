@@ -89,6 +89,15 @@ namespace MateOn.Tests
             return relay;
         }
 
+        /// <summary>Alice offers a new file; returns its cookie from the request bob's chat gets.</summary>
+        string Offer(string name, int trid)
+        {
+            string path = Path.Combine(Path.GetTempPath(), name);
+            File.WriteAllText(path, name);
+            friend.chatForm.network.SendFILE(path);
+            return chat.WaitFor("WHSP " + trid + " alice@nate.com FILE REQUEST").Split('|')[2];
+        }
+
         static void SendBlock(Conn relay, int seq, byte[] data, int offset, int count)
         {
             relay.Send(Encoding.UTF8.GetBytes("FILE " + seq + " DATA " + count + "\r\n"));
@@ -154,11 +163,7 @@ namespace MateOn.Tests
             Assert.Equal("88", chat.WaitFor("WHSP 0 alice@nate.com FILE NACK").Split('|')[2]);
             Assert.True(Shows("** a.txt받기를 거절하였습니다."));
 
-            string path = Path.Combine(Path.GetTempPath(), "b.txt");
-            File.WriteAllText(path, "b");
-            friend.chatForm.network.SendFILE(path);
-            string cookie = chat.WaitFor("WHSP 2 alice@nate.com FILE REQUEST").Split('|')[2];
-            chat.Send("WHSP 5 alice@nate.com FILE NACK%09b.txt|1|" + cookie);
+            chat.Send("WHSP 5 alice@nate.com FILE NACK%09b.txt|5|" + Offer("b.txt", 2));
             Assert.True(Shows("** 상대방이 b.txt 파일 받기를 거절하였습니다."));
         }
 
@@ -179,11 +184,7 @@ namespace MateOn.Tests
             Assert.EndsWith("FILE CANCEL%091%0977", chat.WaitFor("WHSP 0 alice@nate.com"));
             Assert.Contains("상태 : 받는 중 취소", Harness.Get<TextBox>(h.form.fileTransferForm, "statusTextBox").Text);
 
-            string path = Path.Combine(Path.GetTempPath(), "c.txt");
-            File.WriteAllText(path, "c");
-            friend.chatForm.network.SendFILE(path);
-            string cookie = chat.WaitFor("WHSP 2 alice@nate.com FILE REQUEST").Split('|')[2];
-            chat.Send("WHSP 0 alice@nate.com FILE CANCEL%091%09" + cookie);
+            chat.Send("WHSP 0 alice@nate.com FILE CANCEL%091%09" + Offer("c.txt", 2));
             Assert.True(Shows("** 상대방이 c.txt 파일 받기를 취소하였습니다."));
             h.form.fileTransferForm.Close();
         }

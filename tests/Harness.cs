@@ -137,36 +137,24 @@ namespace MateOn.Tests
         }
     }
 
-    /// <summary>Another user, written as plain protocol lines.</summary>
-    public class RawUser : IDisposable
+    /// <summary>
+    /// A connection of another user's, written as plain protocol lines; what arrives is kept
+    /// (a CTOC line with its body) until a test waits for it.
+    /// </summary>
+    public class RawLines : IDisposable
     {
-        public string id;
-        private Conn conn;
+        protected Conn conn;
         private List<string> received = new List<string>();
-        private int trid = 1;
 
-        public RawUser(string id, string password, char status)
+        protected RawLines(int port)
         {
-            this.id = id;
-            Conn login = Connect(Server.LOGIN_PORT);
-            login.Send("PVER 1 3.871 3.0\r\nAUTH 2 DES\r\nREQS 3 DES " + id + "\r\n");
-            login.ReadLine();
-            login.ReadLine();
-            string[] reqs = login.ReadLine().Split(' ');
-            login.Close();
-            conn = Connect(int.Parse(reqs[4]));
+            conn = Connect(port);
             Thread reader = new Thread(Read);
             reader.IsBackground = true;
             reader.Start();
-            Send("LSIN " + trid++ + " " + id + " " + Server.Hash(id, password) + " MD5 3.871 UTF8");
-            Send("CONF " + trid++ + " 276 0");
-            Send("LIST " + trid++);
-            Send("GLST " + trid++);
-            Send("ONST " + trid++ + " " + status + " 0");
-            WaitFor("ONST");
         }
 
-        private static Conn Connect(int port)
+        protected static Conn Connect(int port)
         {
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             s.Connect("127.0.0.1", port);
@@ -191,12 +179,6 @@ namespace MateOn.Tests
 
         public void Send(string line) { conn.Send(line + "\r\n"); }
 
-        /// <summary>Sends a CTOC envelope with this body, as the client does.</summary>
-        public void SendCTOC(string to, string body)
-        {
-            conn.Send("CTOC " + trid++ + " " + to + " N " + Encoding.UTF8.GetByteCount(body) + "\r\n" + body);
-        }
-
         /// <summary>The first line received (pumping the client meanwhile) that starts with prefix.</summary>
         public string WaitFor(string prefix)
         {
@@ -216,31 +198,44 @@ namespace MateOn.Tests
         public void Dispose() { conn.Close(); }
     }
 
-    /// <summary>A chat connection written as plain protocol lines, as another user's.</summary>
-    public class RawChat : IDisposable
+    /// <summary>Another user logged in on the session server.</summary>
+    public class RawUser : RawLines
     {
-        public Conn conn;
-        private List<string> received = new List<string>();
+        private int trid = 1;
 
-        public RawChat(int port)
+        public RawUser(string id, string password, char status)
+            : base(SessionPort(id))
         {
-            Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            s.Connect("127.0.0.1", port);
-            conn = new Conn(s);
-            Thread reader = new Thread(delegate()
-            {
-                try
-                {
-                    string line;
-                    while ((line = conn.ReadLine()) != null)
-                        lock (received)
-                            received.Add(line);
-                }
-                catch { }
-            });
-            reader.IsBackground = true;
-            reader.Start();
+            Send("LSIN " + trid++ + " " + id + " " + Server.Hash(id, password) + " MD5 3.871 UTF8");
+            Send("CONF " + trid++ + " 276 0");
+            Send("LIST " + trid++);
+            Send("GLST " + trid++);
+            Send("ONST " + trid++ + " " + status + " 0");
+            WaitFor("ONST");
         }
+
+        private static int SessionPort(string id)
+        {
+            Conn login = Connect(Server.LOGIN_PORT);
+            login.Send("PVER 1 3.871 3.0\r\nAUTH 2 DES\r\nREQS 3 DES " + id + "\r\n");
+            login.ReadLine();
+            login.ReadLine();
+            string[] reqs = login.ReadLine().Split(' ');
+            login.Close();
+            return int.Parse(reqs[4]);
+        }
+
+        /// <summary>Sends a CTOC envelope with this body, as the client does.</summary>
+        public void SendCTOC(string to, string body)
+        {
+            conn.Send("CTOC " + trid++ + " " + to + " N " + Encoding.UTF8.GetByteCount(body) + "\r\n" + body);
+        }
+    }
+
+    /// <summary>Another user's chat connection.</summary>
+    public class RawChat : RawLines
+    {
+        public RawChat(int port) : base(port) { }
 
         /// <summary>Enters the room of an INVT body ("INVT id ip port key") as this user.</summary>
         public static RawChat Enter(string invite, string id, string nick, string name)
@@ -251,24 +246,5 @@ namespace MateOn.Tests
             chat.WaitFor("ENTR");
             return chat;
         }
-
-        public void Send(string line) { conn.Send(line + "\r\n"); }
-
-        public string WaitFor(string prefix)
-        {
-            string found = null;
-            Harness.Pump(delegate
-            {
-                lock (received)
-                    found = received.Find(l => l.StartsWith(prefix));
-                return found != null;
-            }, 5000);
-            if (found != null)
-                lock (received)
-                    received.Remove(found);
-            return found;
-        }
-
-        public void Dispose() { conn.Close(); }
     }
 }
