@@ -90,7 +90,7 @@ namespace MateOn
 
         /// <summary>
         /// "ip:port" of this device as the friend would reach it directly; the port is the
-        /// REQC number (1234).
+        /// REQC number.
         /// </summary>
         protected string GetLocalIPInfo()
         {
