@@ -1,6 +1,7 @@
 // Stand-in for the handheld's Microsoft.WindowsCE.Forms library: only the members MateOn calls.
-// There is no soft keyboard here: Enabled only raises EnabledChanged, and VisibleDesktop is the
-// active form's client area, since forms are windows rather than the whole screen.
+// There is no soft keyboard here, so it never comes up: Enabled stays false and EnabledChanged is
+// never raised. VisibleDesktop is the active form's client area, since forms are windows rather
+// than the whole screen.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -9,21 +10,12 @@ namespace Microsoft.WindowsCE.Forms
 {
     public class InputPanel
     {
-        private bool enabled;
-
-        public event EventHandler EnabledChanged;
+        public event EventHandler EnabledChanged { add { } remove { } }
 
         public bool Enabled
         {
-            get { return enabled; }
-            set
-            {
-                if (enabled == value)
-                    return;
-                enabled = value;
-                if (EnabledChanged != null)
-                    EnabledChanged(this, EventArgs.Empty);
-            }
+            get { return false; }
+            set { }
         }
 
         public Rectangle VisibleDesktop
