@@ -125,7 +125,7 @@ namespace MateOn.Tests
 
                 Harness.Click(h.form, "statusXmenu");
                 Assert.Equal("NTFY 0 alice@nate.com F 0", bob.WaitFor("NTFY"));
-                Assert.Equal('X', User.LoginUser.status);
+                Assert.True(Harness.Pump(() => User.LoginUser.status == 'X', 2000));
             }
         }
 
