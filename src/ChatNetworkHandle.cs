@@ -141,6 +141,10 @@ namespace MateOn
         private void ChatReceiveThread()
         {
             byte[] recvByte = new byte[4096];
+            // An unfinished line, and the bytes of a split character, wait for the next read.
+            char[] recvChar = new char[4096];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            string recv = "";
             Queue<string> queue = new Queue<string>();
 
             try
@@ -150,10 +154,11 @@ namespace MateOn
                     int count;
                     count = socket.Receive(recvByte);
 
+                    // 서버가 연결을 끊었다.
                     if (count == 0)
-                        continue;
+                        break;
 
-                    string recv = Encoding.UTF8.GetString(recvByte, 0, count);
+                    recv += new string(recvChar, 0, decoder.GetChars(recvByte, 0, count, recvChar, 0));
 
                     while (true)
                     {
@@ -162,13 +167,13 @@ namespace MateOn
                         if (index == -1)
                             break;
 
-                        string before = recv.Substring(0, index - 1);
+                        string before = recv.Substring(0, Math.Max(0, index - 1));
                         recv = recv.Substring(index + 1);
 
                         queue.Enqueue(before);
                     }
 
-                    do
+                    while (queue.Count != 0)
                     {
                         string message = queue.Dequeue();
                         listener.NetworkEvent("DEBUG", message, null);
@@ -271,7 +276,6 @@ namespace MateOn
                             }
                         }
                     }
-                    while (queue.Count != 0);
                 }
             }
             catch (Exception ex)

@@ -166,7 +166,8 @@ namespace MateOn
                 byte[] buffer = new byte[1];
                 while (true)
                 {
-                    socket.Receive(buffer);
+                    if (socket.Receive(buffer) == 0)
+                        throw new SocketException((int)SocketError.ConnectionReset);
                     list.Add(buffer[0]);
                     if (buffer[0] == '\n')
                         break;
@@ -198,7 +199,10 @@ namespace MateOn
                 // bytes are in.
                 while (readCount < count)
                 {
-                    readCount += socket.Receive(received, readCount, count - readCount, SocketFlags.None);
+                    int read = socket.Receive(received, readCount, count - readCount, SocketFlags.None);
+                    if (read == 0)
+                        throw new SocketException((int)SocketError.ConnectionReset);
+                    readCount += read;
                 }
 
                 // Bytes are decoded only after all have arrived, so a multi-byte UTF-8 character
@@ -218,6 +222,9 @@ namespace MateOn
         {
             string tmpStr = "";
             byte[] received = new byte[4096];
+            // The decoder keeps the bytes of a character split between two reads.
+            char[] chars = new char[4096];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             try
             {
                 while (true)
@@ -225,10 +232,16 @@ namespace MateOn
                     //-- 최대 4096까지 둘 수 있다.
                     int count = socket.Receive(received);
                     if (count == 0)
-                        continue;
+                    {
+                        // The server closed the connection: reported as a dropped connection.
+                        if (!bExitThread)
+                            listener.NetworkEvent(ERROR, ERROR_NETWORK, true);
+                        break;
+                    }
 
                     receivedData = received;
-                    tmpStr = Encoding.UTF8.GetString(received, 0, count);
+                    // The unfinished line kept from the last read comes first.
+                    tmpStr = remainData + new string(chars, 0, decoder.GetChars(received, 0, count, chars, 0));
                     receivedString = tmpStr;
 
                     if (tmpStr == "")
@@ -258,8 +271,8 @@ namespace MateOn
                             break;
                     }
 
-                    // Whatever follows the last '\n' (or the CTOC line) is kept here; tmpStr
-                    // starts over on the next read, so this is the only copy of that tail.
+                    // Whatever follows the last '\n' (or the CTOC line) is kept here and put in
+                    // front of the next read; the CTOC handler takes it and clears it.
                     remainData = tmpStr;
 
                     while (queue.Count != 0)

@@ -166,9 +166,6 @@ namespace MateOn
             catch (Exception e)
             {
                 listener.NetworkEvent(ERROR, "LOGIN\n" + e.Message, null);
-                // Setting client to null here means the finally block does not close it on the
-                // error path.
-                client = null;
             }
             finally
             {
@@ -306,7 +303,7 @@ namespace MateOn
 
             // The CTOC length is the UTF-8 byte count of the whole IMSG block. It must be
             // recomputed if any header line changes.
-            string message = "CTOC " + 11 + " " + memo.friend.id + " N " + System.Text.Encoding.UTF8.GetByteCount(param) + "\r\n";
+            string message = "CTOC " + trid++ + " " + memo.friend.id + " N " + System.Text.Encoding.UTF8.GetByteCount(param) + "\r\n";
 
 
             SendWithoutLine(socket, message + param);
@@ -372,13 +369,14 @@ namespace MateOn
             return buffer.ToString();
         }
 
+        private Random random = new Random();
+
         private string GUID(int len)
         {
             StringBuilder buffer = new StringBuilder(len);
 
-            // A new Random is created on each call and seeded from the clock. Calls made in quick
-            // succession can therefore repeat the same digits.
-            Random rnd = new Random();
+            // One Random serves every call, so groups made in quick succession differ.
+            Random rnd = random;
 
             for (int i = 0; i < len; i++)
             {
@@ -501,9 +499,9 @@ namespace MateOn
                                         break;
                             }
                             String body = text.ReadToEnd();
-                            byte[] byteData = System.Text.Encoding.Default.GetBytes(body);
+                            byte[] byteData = System.Text.Encoding.UTF8.GetBytes(body);
                             MainForm.main.soundHandle.SoundPlayRecvMemo();
-                            memo.content = System.Text.Encoding.Default.GetString(byteData, 0, memo.length);
+                            memo.content = System.Text.Encoding.UTF8.GetString(byteData, 0, memo.length);
                             memo.content = memo.content.Replace("\n", "\r\n");
                             listener.NetworkEvent("IMSG", memo, null);
                         }
@@ -734,7 +732,7 @@ namespace MateOn
                         Friend friend = Friend.GetFriendByID(tmp[2]);
                         if (friend != null)
                         {
-                            friend.status = tmp[3][0];
+                            friend.status = (tmp[3][0] == 'F') ? 'X' : tmp[3][0];
                         }
                     }
                     else

@@ -49,7 +49,8 @@ namespace MateOn
                     int recvCount = 0;
                     while (true)
                     {
-                        socket.Receive(b);
+                        if (socket.Receive(b) == 0)
+                            throw new SocketException((int)SocketError.ConnectionReset);
                         header[recvCount++] = b[0];
                         if (b[0] == 0x0A) // 개행문자
                             break;
@@ -64,7 +65,8 @@ namespace MateOn
                     byte[] realBuffer = new byte[realByte];
                     for (int i = 0; i < realByte; i++)
                     {
-                        socket.Receive(b);
+                        if (socket.Receive(b) == 0)
+                            throw new SocketException((int)SocketError.ConnectionReset);
                         realBuffer[i] = b[0];
                     }
 
@@ -106,6 +108,8 @@ namespace MateOn
         protected override void ReceiveThread()
         {
             byte[] recvByte = new byte[4096];
+            // An unfinished line waits for the next read.
+            string recv = "";
             Queue<string> queue = new Queue<string>();
 
             try
@@ -115,10 +119,11 @@ namespace MateOn
                     int count;
                     count = socket.Receive(recvByte);
 
+                    // 상대방이 연결을 끊었다.
                     if (count == 0)
-                        continue;
+                        break;
 
-                    string recv = Encoding.UTF8.GetString(recvByte, 0, count);
+                    recv += Encoding.UTF8.GetString(recvByte, 0, count);
 
                     while (true)
                     {
@@ -127,13 +132,13 @@ namespace MateOn
                         if (index == -1)
                             break;
 
-                        string before = recv.Substring(0, index - 1);
+                        string before = recv.Substring(0, Math.Max(0, index - 1));
                         recv = recv.Substring(index + 1);
 
                         queue.Enqueue(before);
                     }
 
-                    do
+                    while (queue.Count != 0)
                     {
                         string message = queue.Dequeue();
 
@@ -166,7 +171,6 @@ namespace MateOn
                             }
                         }
                     }
-                    while (queue.Count != 0);
                 }
             }
             catch (Exception e)

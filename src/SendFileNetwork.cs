@@ -22,11 +22,12 @@ namespace MateOn
 
         private void SendFile()
         {
+            FileStream fs = null;
             try
             {
                 // 파일 보내기
                 byte[] data = new byte[4096];
-                FileStream fs = new FileStream(sendFile.GetFilename(), FileMode.Open);
+                fs = new FileStream(sendFile.GetFilename(), FileMode.Open, FileAccess.Read);
                 int seq = 0;
                 int need;
                 while ((need = fs.Read(data, 0, data.Length)) != 0)
@@ -55,14 +56,21 @@ namespace MateOn
             }
             catch (Exception e)
             {
-                if (e is SocketException)
+                if (e is SocketException || !bDisposing)
                     sendFile.SetStatus(FileStatus.SEND_FAIL);
+            }
+            finally
+            {
+                if (fs != null)
+                    fs.Close();
             }
         }
 
         protected override void ReceiveThread()
         {
             byte[] recvByte = new byte[4096];
+            // An unfinished line waits for the next read.
+            string recv = "";
             Queue<string> queue = new Queue<string>();
 
             try
@@ -72,10 +80,11 @@ namespace MateOn
                     int count;
                     count = socket.Receive(recvByte);
 
+                    // 상대방이 연결을 끊었다.
                     if (count == 0)
-                        continue;
+                        break;
 
-                    string recv = Encoding.UTF8.GetString(recvByte, 0, count);
+                    recv += Encoding.UTF8.GetString(recvByte, 0, count);
 
                     while (true)
                     {
@@ -84,13 +93,13 @@ namespace MateOn
                         if (index == -1)
                             break;
 
-                        string before = recv.Substring(0, index - 1);
+                        string before = recv.Substring(0, Math.Max(0, index - 1));
                         recv = recv.Substring(index + 1);
 
                         queue.Enqueue(before);
                     }
 
-                    do
+                    while (queue.Count != 0)
                     {
                         string message = queue.Dequeue();
                         if (message.StartsWith("ATHC"))
@@ -126,7 +135,6 @@ namespace MateOn
                             }
                         }
                     }
-                    while (queue.Count != 0);
                 }
             }
             catch (Exception e)

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
@@ -128,6 +130,32 @@ namespace MateOn.Tests
                 Type(friend, "/c");
                 Assert.Equal("", ChatText(friend).Text);
             }
+        }
+
+        [Fact]
+        public void ALineSplitBetweenReadsArrivesWholeAndAClosedRoomEndsTheThread()
+        {
+            // Bob invites alice to a room of the test's own, which writes as it likes.
+            TcpListener room = new TcpListener(IPAddress.Loopback, 0);
+            room.Start();
+            bob.SendCTOC("alice@nate.com", "INVT bob@nate.com 127.0.0.1 " + ((IPEndPoint)room.LocalEndpoint).Port + " 1");
+            Assert.True(Harness.Pump(() => room.Pending(), 3000));
+            Conn chat = new Conn(room.AcceptSocket());
+            Assert.StartsWith("ENTR 1 alice@nate.com", chat.ReadLine());
+            chat.Send("JOIN 0 bob@nate.com bob 이두리\r\n");
+            Assert.True(Shows(friend, "** 이두리님이 들어오셨습니다."));
+
+            // The split falls inside a character.
+            byte[] line = Encoding.UTF8.GetBytes("MESG 0 bob@nate.com MSG 안녕\r\n");
+            chat.Send(line.Take(25).ToArray());
+            Harness.Wait(300);
+            chat.Send(line.Skip(25).ToArray());
+            Assert.True(Shows(friend, "< 안녕"));
+
+            System.Threading.Thread receive = Harness.Get<System.Threading.Thread>(friend.chatForm.network, "receiveThread");
+            chat.Close();
+            room.Stop();
+            Assert.True(Harness.Pump(() => !receive.IsAlive, 3000));
         }
 
         [Fact]

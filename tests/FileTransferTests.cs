@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using MateOn.Entity;
 using ServerStandIn;
@@ -63,14 +64,19 @@ namespace MateOn.Tests
         {
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             s.Connect("127.0.0.1", h.server.RelayPort);
+            // A handshake that stalls fails the test instead of holding it.
+            s.ReceiveTimeout = 5000;
             Conn relay = new Conn(s);
             relay.Send("FRIN 0 bob@nate.com " + cookie + "\r\n");
             Assert.Equal("FRIN 0", relay.ReadLine());
             return relay;
         }
 
-        /// <summary>Bob offers a file; alice accepts with /y; returns bob's relay connection after START.</summary>
-        Conn OfferToAlice(byte[] data)
+        /// <summary>
+        /// Bob offers a file; alice accepts with /y; returns bob's relay connection after START, or
+        /// after alice's ACCEPT when start is false.
+        /// </summary>
+        Conn OfferToAlice(byte[] data, bool start = true)
         {
             chat.Send("WHSP 5 alice@nate.com FILE REQUEST%091%09큰%20파일.bin|" + data.Length + "|77");
             Assert.True(Shows("** 상대방이 큰 파일.bin(" + data.Length + "byte) 파일 받기를 요청했습니다."));
@@ -84,7 +90,12 @@ namespace MateOn.Tests
             Assert.Equal("ATHC 0 100", relay.ReadLine());
             Assert.Equal("ATHC 0 100 0", relay.ReadLine());
             Assert.Equal("FILE 0 ACCEPT 77 0", relay.ReadLine());
-            relay.Send("FILE 0 INFO FILENAME " + data.Length + " CHAT 0\r\n");
+            if (!start)
+                return relay;
+            // The line reaches alice in two reads.
+            relay.Send("FILE 0 INFO FILE");
+            Harness.Wait(300);
+            relay.Send("NAME " + data.Length + " CHAT 0\r\n");
             Assert.Equal("FILE 1 START 0 0", relay.ReadLine());
             return relay;
         }
@@ -143,7 +154,9 @@ namespace MateOn.Tests
             Conn relay = Relay(refr[4]);
             bob.SendCTOC("alice@nate.com", "REQC FR 127.0.0.1:" + refr[3] + " " + offer[2] + " " + refr[4] + "\r\n");
             Assert.Equal("ATHC 0 100", relay.ReadLine());
-            relay.Send("FILE 0 ACCEPT " + offer[2] + " 0\r\n");
+            relay.Send("FILE 0 ACC");
+            Harness.Wait(300);
+            relay.Send("EPT " + offer[2] + " 0\r\n");
             Assert.Equal("FILE 0 INFO FILENAME 9 CHAT 0", relay.ReadLine());
             relay.Send("FILE 1 START 0 0\r\n");
             Assert.True(Shows("** 보낼 파일.txt 파일 보내기를 시작하였습니다."));
@@ -152,6 +165,33 @@ namespace MateOn.Tests
             relay.Send("FILE 2 END N 0\r\n");
             Assert.True(Shows("** 보낼 파일.txt 파일 보내기를 완료하였습니다."));
             h.form.fileTransferForm.Close();
+            // The sent file is let go of.
+            Assert.True(Harness.Pump(delegate
+            {
+                try { File.WriteAllText(path, "again"); return true; }
+                catch (IOException) { return false; }
+            }, 2000));
+        }
+
+        [Fact]
+        public void ARelayThatClosesEndsTheTransfersThreadsOnBothSides()
+        {
+            Conn relay = OfferToAlice(new byte[3], false);
+            Thread receive = Harness.Get<Thread>(friend.chatForm.currentReceiveFile.network, "receiveThread");
+            relay.Close();
+            Assert.True(Harness.Pump(() => !receive.IsAlive, 3000));
+
+            string cookie = Offer("e.txt", 2);
+            bob.SendCTOC("alice@nate.com", "REQC NEW 127.0.0.1:5000 " + cookie + "\r\n");
+            Request("REQC RES ");
+            bob.Send("REFR 9 alice@nate.com");
+            string[] refr = bob.WaitFor("REFR").Split(' ');
+            relay = Relay(refr[4]);
+            bob.SendCTOC("alice@nate.com", "REQC FR 127.0.0.1:" + refr[3] + " " + cookie + " " + refr[4] + "\r\n");
+            Assert.Equal("ATHC 0 100", relay.ReadLine());
+            Thread send = Harness.Get<Thread>(SendFile.CURRENT_FILE.network, "receiveThread");
+            relay.Close();
+            Assert.True(Harness.Pump(() => !send.IsAlive, 3000));
         }
 
         [Fact]
