@@ -132,9 +132,9 @@ namespace MateOn {
 		private void sampleComboBox_SelectedIndexChanged(object sender, EventArgs e) {
 			int idx = sampleComboBox.SelectedIndex;
 			if (idx == 1) {
-				nickTextBox.Text = "[" + Entity.User.LoginUser.name.Substring(Entity.User.LoginUser.name.Length - 2) + "]";
+				nickTextBox.Text = "[" + Entity.User.LoginUser.name.Substring(Math.Max(0, Entity.User.LoginUser.name.Length - 2)) + "]";
 			} else if (idx == 2) {
-				nickTextBox.Text = "[" + Entity.User.LoginUser.name.Substring(Entity.User.LoginUser.name.Length - 2) + "] PDA로 접속중";
+				nickTextBox.Text = "[" + Entity.User.LoginUser.name.Substring(Math.Max(0, Entity.User.LoginUser.name.Length - 2)) + "] PDA로 접속중";
 			}
 		}
 	}

@@ -449,6 +449,9 @@ namespace MateOn
                                 friendListView.Nodes[1].Nodes.Add(friend.node);
                             else
                                 friendListView.Nodes[2].Nodes.Add(friend.node);
+                            friendListView.Nodes[0].Text = "온라인 (" + friendListView.Nodes[0].Nodes.Count + ")";
+                            friendListView.Nodes[1].Text = "휴대폰 (" + friendListView.Nodes[1].Nodes.Count + ")";
+                            friendListView.Nodes[2].Text = "오프라인 (" + friendListView.Nodes[2].Nodes.Count + ")";
                         }
                         else
                         {
@@ -767,19 +770,18 @@ namespace MateOn
         }
 
         /// <summary>
-        /// The icon is set on the selected node, not on e.Node, so it changes only when the
-        /// collapsed node is also the selected one.
+        /// The icon is set on the node that was collapsed or expanded, whichever node is selected.
         /// </summary>
         private void friendListView_AfterCollapse(object sender, TreeViewEventArgs e)
         {
-            if (friendListView.SelectedNode != null)
-                friendListView.SelectedNode.ImageIndex = friendListView.SelectedNode.SelectedImageIndex = 4;
+            if (e.Node != null)
+                e.Node.ImageIndex = e.Node.SelectedImageIndex = 4;
         }
 
         private void friendListView_AfterExpand(object sender, TreeViewEventArgs e)
         {
-            if (friendListView.SelectedNode != null)
-                friendListView.SelectedNode.ImageIndex = friendListView.SelectedNode.SelectedImageIndex = 5;
+            if (e.Node != null)
+                e.Node.ImageIndex = e.Node.SelectedImageIndex = 5;
         }
     }
 }

@@ -115,12 +115,14 @@ namespace MateOn {
 				hc = req.Headers;
 				hc.Add("Accept-Language: ko,en;q=0.5");
 				hc.Add("Accept-Encoding: gzip, deflate");
+				req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 				hc.Add("Cache-Control: no-cache");
 				hc.Add("Cookie: " + cookieString);
 
-				System.IO.Stream newStm = req.GetRequestStream();
-				newStm.Write(body, 0, body.Length);
-				newStm.Close();
+				using (System.IO.Stream newStm = req.GetRequestStream()) {
+					newStm.Write(body, 0, body.Length);
+					newStm.Close();
+				}
 
 				res = (HttpWebResponse)req.GetResponse();
 				stm = res.GetResponseStream();
@@ -132,8 +134,8 @@ namespace MateOn {
 					ms.Write(buf, 0, n);
 					total += n;
 				}
-				buf = ms.ToArray();
-				string str = Encoding.UTF8.GetString(buf, 0, buf.Length);
+				byte[] data = ms.ToArray();
+				string str = Encoding.UTF8.GetString(data, 0, data.Length);
 				error = str;
 				
 				string url2 = null;
@@ -163,6 +165,7 @@ namespace MateOn {
 				hc = req.Headers;
 				hc.Add("Accept-Language: ko,en;q=0.5");
 				hc.Add("Accept-Encoding: gzip, deflate");
+				req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 				hc.Add("Cookie: " + cookieString);
 
 				res = (HttpWebResponse)req.GetResponse();
@@ -175,8 +178,8 @@ namespace MateOn {
 					ms.Write(buf, 0, n);
 					total += n;
 				}
-				buf = ms.ToArray();
-				str = Encoding.UTF8.GetString(buf, 0, buf.Length);
+				data = ms.ToArray();
+				str = Encoding.UTF8.GetString(data, 0, data.Length);
 
 				// 무료문자 세기
 				int r = 0;
@@ -231,6 +234,7 @@ namespace MateOn {
 				hc = req.Headers;
 				hc.Add("Accept-Language: ko,en;q=0.5");
 				hc.Add("Accept-Encoding: gzip, deflate");	
+				req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 
 				res = (HttpWebResponse)req.GetResponse();
 				
@@ -243,8 +247,10 @@ namespace MateOn {
 				// start cookie
 				sb = new StringBuilder();
 				sb.Append(cookies[0].Substring(0, cookies[0].IndexOf(';') + 1));
-				sb.Append("  ");
-				sb.Append(cookies[1].Substring(0, cookies[1].IndexOf(';') +1));
+				if (cookies.Length > 1) {
+					sb.Append("  ");
+					sb.Append(cookies[1].Substring(0, cookies[1].IndexOf(';') +1));
+				}
 				cookieString = sb.ToString();
 				// end cookie
 
@@ -257,8 +263,8 @@ namespace MateOn {
 					ms.Write(buf, 0, n);
 					total += n;
 				}
-				buf = ms.ToArray();
-				string str = Encoding.UTF8.GetString(buf, 0, buf.Length);
+				byte[] data = ms.ToArray();
+				string str = Encoding.UTF8.GetString(data, 0, data.Length);
 
 				ms.Close();
 				res.Close();
@@ -267,7 +273,7 @@ namespace MateOn {
 
 				sb = new StringBuilder();
 				sb.Append("mobile=");
-				sb.Append("ticket=" + Entity.User.LoginUser.ticket);
+				sb.Append("&ticket=" + Entity.User.LoginUser.ticket);
 				Byte[] body = Encoding.UTF8.GetBytes(sb.ToString());
 
 				req = (HttpWebRequest)WebRequest.Create(url);
@@ -281,12 +287,14 @@ namespace MateOn {
 				hc = req.Headers;
 				hc.Add("Accept-Language: ko,en;q=0.5");
 				hc.Add("Accept-Encoding: gzip, deflate");
+				req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 				hc.Add("Cache-Control: no-cache");
 				hc.Add("Cookie: " + cookieString);
 
-				System.IO.Stream newStm = req.GetRequestStream();
-				newStm.Write(body, 0, body.Length);
-				newStm.Close();
+				using (System.IO.Stream newStm = req.GetRequestStream()) {
+					newStm.Write(body, 0, body.Length);
+					newStm.Close();
+				}
 
 				res = (HttpWebResponse)req.GetResponse();
 				stm = res.GetResponseStream();
@@ -298,8 +306,8 @@ namespace MateOn {
 					ms.Write(buf, 0, n);
 					total += n;
 				}
-				buf = ms.ToArray();
-				str = Encoding.UTF8.GetString(buf, 0, buf.Length);
+				data = ms.ToArray();
+				str = Encoding.UTF8.GetString(data, 0, data.Length);
 
 				int idx = str.IndexOf("var freeAmount");
 				if (idx == -1) {
@@ -331,8 +339,10 @@ namespace MateOn {
 
 		private void Preview() {
 			string text = contentTextBox.Text.Trim();
-			if(text == "")
+			if(text == "") {
+				previewTextBox.Text = "";
 				return;
+			}
 			StringBuilder sb = new StringBuilder();
 			int byteCnt = 0;
 
@@ -362,7 +372,7 @@ namespace MateOn {
 				char[] chars = text.ToCharArray();
 				for (int i = chars.Length; i > 0; i--) {
 					int byteCnt = Encoding.Default.GetByteCount(chars, 0, i);
-					if (byteCnt < 80) {
+					if (byteCnt <= 80) {
 						contentTextBox.Text = new string(chars, 0, i);
 						return;
 					}

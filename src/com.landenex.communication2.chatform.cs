@@ -151,14 +151,16 @@ namespace MateOn {
 
                 if (friend != null) {
                     Append("** " + friend.GetShowName(MainForm.main.howToFriendNameShow) + "님이 들어오셨습니다.");
-                    chattingList.Add(friend);
+                    lock (chattingList)
+                        chattingList.Add(friend);
                 } else {
                     FriendChat fc = new FriendChat();
                     fc.id = strs[0];
                     fc.nick = MainForm.main.GetLocalString(strs[1]);
                     fc.name = strs[2];
                     Append("** " + fc.name + " " + fc.nick + "님이 들어오셨습니다.");
-                    chattingList.Add(fc);
+                    lock (chattingList)
+                        chattingList.Add(fc);
                 }
 
                 if (chattingList.Count > 1) {
@@ -208,6 +210,7 @@ namespace MateOn {
             } else if (command == "QUIT") {
                 // Only the first entry with a matching id is removed. The loop stops right after
                 // the removal, so the list is never changed while it is still being walked.
+                lock (chattingList)
                 foreach (object o in chattingList) {
                     if(o is Friend){
                         Friend friend = (Friend)o;
@@ -282,6 +285,7 @@ namespace MateOn {
                 sendTextBox.Text = "";
                 return true;
             } else if (txt == "/w" || txt == "/ㅈ") {
+                lock (chattingList)
                 foreach (object o in chattingList) {
                     if (o is Friend) {
                         Append("** " + ((Friend)o).name + " " + ((Friend)o).nick + " " + ((Friend)o).id);

@@ -34,7 +34,12 @@ namespace MateOn.Tests
                 Assert.Equal(3, Harness.Node(h.Tree, "박세나").ImageIndex);
                 Assert.Equal("기타 (0/0)", h.Tree.Nodes[2].Text);
                 Assert.Null(Harness.Node(h.Tree, "최네오"));
-                Assert.Contains("ID1 : alice", File.ReadAllText(Path.Combine(Harness.Dir, "property.txt")));
+                string saved = File.ReadAllText(Path.Combine(Harness.Dir, "property.txt"));
+                Assert.Contains("ID1 : alice", saved);
+                Assert.DoesNotContain("alice123", saved);
+                h.form.pw = "";
+                h.form.property.LoadProperty();
+                Assert.Equal("alice123", h.form.pw);
                 Assert.Equal("NTFY 0 alice@nate.com O 0", bob.WaitFor("NTFY"));
             }
         }
@@ -93,6 +98,8 @@ namespace MateOn.Tests
                     Assert.Equal(online, friend.node.Parent);
                     if (grouping != 2)
                         Assert.Equal(grouping == 0 ? "친구 (1/1)" : "친구 (1)", friend.owner.node.Text);
+                    else
+                        Assert.Equal(new[] { "온라인 (1)", "휴대폰 (0)" }, new[] { h.Tree.Nodes[0].Text, h.Tree.Nodes[1].Text });
 
                     bob.Send("ONST 9 A 0");
                     Assert.True(Harness.Pump(() => friend.node.ImageIndex == 2, 3000));
@@ -105,7 +112,10 @@ namespace MateOn.Tests
                     else if (grouping == 1)
                         Assert.Null(friend.node.Parent);
                     else
+                    {
                         Assert.Equal(h.Tree.Nodes[1], friend.node.Parent);
+                        Assert.Equal(new[] { "온라인 (0)", "휴대폰 (1)" }, new[] { h.Tree.Nodes[0].Text, h.Tree.Nodes[1].Text });
+                    }
                 }
             }
         }
@@ -146,6 +156,11 @@ namespace MateOn.Tests
                 bob.Send("CNIK 9 새%20별명%25");
                 TreeNode node = Friend.GetFriendByID("bob@nate.com").node;
                 Assert.True(Harness.Pump(() => node.Text == "새 별명%", 3000));
+
+                // A line longer than one read of the client's arrives in two.
+                string longNick = new string('별', 2000);
+                bob.Send("CNIK 10 " + longNick);
+                Assert.True(Harness.Pump(() => node.Text == longNick, 3000));
             }
         }
 
@@ -229,6 +244,13 @@ namespace MateOn.Tests
                     Assert.True(Harness.Pump(() => h.form.Controls[0] is LoginPanel, 3000));
                     Assert.Equal(new[] { "다른 곳에서 로그인 하셨습니다." }, Harness.Messages);
                 }
+
+                // The server goes away: the client logs out and says so.
+                h.form.Login();
+                Assert.True(Harness.Pump(() => User.LoginUser != null, 5000));
+                h.server.Stop();
+                Assert.True(Harness.Pump(() => h.form.Controls[0] is LoginPanel, 3000));
+                Assert.Equal("네트워크 연결이 해제되었거나 에러가 발생하였습니다.", Harness.Messages[1]);
             }
         }
 

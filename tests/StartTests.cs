@@ -85,6 +85,15 @@ namespace MateOn.Tests
                 Assert.Equal("기타 (1/1)", h.Tree.Nodes[1].Text);
                 Assert.Single(h.Tree.Nodes[0].Nodes);
 
+                // Collapsing a group while a friend is selected changes the group's icon only.
+                h.Tree.SelectedNode = h.Tree.Nodes[1].Nodes[0];
+                h.Tree.Nodes[0].Collapse();
+                Assert.Equal(4, h.Tree.Nodes[0].ImageIndex);
+                Assert.Equal(0, h.Tree.Nodes[1].Nodes[0].ImageIndex);
+                h.Tree.Nodes[0].Expand();
+                Assert.Equal(5, h.Tree.Nodes[0].ImageIndex);
+                Assert.Equal(0, h.Tree.Nodes[1].Nodes[0].ImageIndex);
+
                 h.form.howToGrouping = 1;
                 h.form.MakeFriendTree();
                 Assert.Equal("회사 동료 (0)", h.Tree.Nodes[0].Text);
@@ -120,16 +129,25 @@ namespace MateOn.Tests
                 MainForm form = h.Start("", "", 0);
                 form.loginIP = "127.0.0.2";
                 form.id1 = "bob";
+                form.defaultURL = "http://127.0.0.1/probe";
                 Assert.True(form.property.SaveProperty());
                 form.loginIP = "";
                 form.property.LoadProperty();
                 Assert.Equal("127.0.0.2", form.loginIP);
                 Assert.Equal("bob", form.id1);
+                Assert.Equal("http://127.0.0.1/probe", form.defaultURL);
 
                 File.Delete(Path.Combine(Harness.Dir, "property.txt"));
                 form.property.LoadProperty();
                 Assert.Equal(NetworkBase.LOGIN_IP, form.loginIP);
                 Assert.Equal(1, form.howToGrouping);
+
+                // A file without the grouping and name lines starts with their defaults.
+                File.WriteAllText(Path.Combine(Harness.Dir, "property.txt"), "ID1 : bob\r\nLoginIP : 127.0.0.1\r\n");
+                form.Dispose();
+                h.form = new MainForm();
+                Assert.Equal(1, h.form.howToGrouping);
+                Assert.Equal(3, h.form.howToFriendNameShow);
             }
         }
     }

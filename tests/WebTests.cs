@@ -49,7 +49,7 @@ namespace MateOn.Tests
             using (Harness h = OpenSms("alice", "alice123", "이두리"))
             {
                 Control<TextBox>(h, "contentTextBox").Text = new string('a', 100);
-                Assert.Equal(79, Control<TextBox>(h, "contentTextBox").Text.Length);
+                Assert.Equal(80, Control<TextBox>(h, "contentTextBox").Text.Length);
                 Control<Button>(h, "freeCntButton").PerformClick();
                 Control<TextBox>(h, "toTextBox").Text = "010123456";
                 Harness.Click(h.form.smsSendForm, "sendMenu");

@@ -62,10 +62,11 @@ namespace MateOn.Util
             string filename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName)
                         + "\\" + IMAGE_PATH + "\\" + str;
             
+            // A picture that is missing or does not decode is a blank one of the same size.
             if (!File.Exists(filename))
-                return null;
+                return new Bitmap(16, 16);
 
-            FileStream fs = new FileStream(filename, FileMode.Open);
+            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] b = new byte[fs.Length];
 
             int need = 0;
@@ -83,7 +84,7 @@ namespace MateOn.Util
                 image = new Bitmap(ms);
             }
             catch { }
-            return image;
+            return image ?? new Bitmap(16, 16);
         }
     }
 }

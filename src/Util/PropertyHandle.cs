@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 
 namespace MateOn.Util
 {
@@ -36,7 +37,7 @@ namespace MateOn.Util
             main.useDefaultConnect = propertyList[1, 2].ToLower() == "true" ? true : false;
             main.id1 = propertyList[2, 2];
             main.id2 = propertyList[3, 2];
-            main.pw = propertyList[4, 2];
+            main.pw = Unprotect(propertyList[4, 2]);
             main.howToFriendNameShow = int.Parse(propertyList[5, 2]);
             main.howToGrouping = int.Parse(propertyList[6, 2]);
             main.soundPlay = propertyList[7, 2].ToLower() == "on" ? true : false;
@@ -58,7 +59,7 @@ namespace MateOn.Util
             propertyList[1, 2] = main.useDefaultConnect ? "true" : "false";
             propertyList[2, 2] = main.id1;
             propertyList[3, 2] = main.id2;
-            propertyList[4, 2] = main.pw;
+            propertyList[4, 2] = Protect(main.pw);
             propertyList[5, 2] = main.howToFriendNameShow + "";
             propertyList[6, 2] = main.howToGrouping + "";
             propertyList[7, 2] = main.soundPlay ? "On" : "Off";
@@ -74,6 +75,8 @@ namespace MateOn.Util
                 string file = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + "\\" + propertyFile;
                 if (!File.Exists(file))
                     throw new Exception();
+                // A line missing from the file keeps its default.
+                loadDefaultProperty();
                 sr = new StreamReader(file, System.Text.Encoding.GetEncoding(949));
                 string readLine = "";
                 while ((readLine = sr.ReadLine()) != null)
@@ -81,6 +84,8 @@ namespace MateOn.Util
                     if (readLine.Trim().Length == 0)
                         continue;
                     if (readLine.StartsWith("#"))
+                        continue;
+                    if (readLine.IndexOf(":") == -1)
                         continue;
                     string[] tmp = new string[2];
                     tmp[0] = readLine.Substring(0, readLine.IndexOf(":"));
@@ -107,6 +112,27 @@ namespace MateOn.Util
             AssignVariable();
         }
 
+        /// <summary>
+        /// The remembered password is kept encrypted for the current user. A value that does not
+        /// decrypt was written in plain text before, and is taken as it stands.
+        /// </summary>
+        private string Unprotect(string value)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception ex)
+            {
+                return value;
+            }
+        }
+
+        private string Protect(string value)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
+        }
+
         private void loadDefaultProperty()
         {
             for (int i = 0; i < PROPERTY_COUNT; i++)
@@ -128,6 +154,7 @@ namespace MateOn.Util
                     sr = new StreamReader(file, System.Text.Encoding.GetEncoding(949));
                     ms = new MemoryStream();
                     sw = new StreamWriter(ms, System.Text.Encoding.GetEncoding(949));
+                    bool[] saved = new bool[PROPERTY_COUNT];
                     string readLine = null;
                     while ((readLine = sr.ReadLine()) != null)
                     {
@@ -138,29 +165,43 @@ namespace MateOn.Util
                             continue;
                         }
 
-                        string[] tmp = readLine.Split(':');
+                        string[] tmp = readLine.Split(new char[] { ':' }, 2);
                         if (tmp.Length != 2)
                         {
                             sw.Write(readLine);
                             sw.WriteLine();
                             continue;
                         }
-                        for (int i = 0; i < propertyList.GetLength(0); i++)
+                        int i;
+                        for (i = 0; i < propertyList.GetLength(0); i++)
                         {
                             if (tmp[0].Trim() == propertyList[i, 0])
                             {
                                 sw.Write(propertyList[i, 0] + " : " + propertyList[i, 2]);
                                 sw.WriteLine();
+                                saved[i] = true;
                                 break;
                             }
                         }
+                        if (i == propertyList.GetLength(0))
+                        {
+                            sw.Write(readLine);
+                            sw.WriteLine();
+                        }
                     }
                     sr.Close();
+                    for (int j = 0; j < PROPERTY_COUNT; j++)
+                    {
+                        if (saved[j])
+                            continue;
+                        sw.Write(propertyList[j, 0] + " : " + propertyList[j, 2]);
+                        sw.WriteLine();
+                    }
                 }
                 else
                 {
                     ms = new MemoryStream();
-                    sw = new StreamWriter(ms);
+                    sw = new StreamWriter(ms, System.Text.Encoding.GetEncoding(949));
                     for (int j = 0; j < PROPERTY_COUNT; j++)
                     {
                         sw.Write(propertyList[j, 0] + " : " + propertyList[j, 2]);

@@ -2,6 +2,8 @@
 // and is started with http_proxy pointing here, so requests arrive in absolute form.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -24,16 +26,17 @@ namespace ServerStandIn
             lock (state)
                 WebRequests.Add(request);
             int length = 0;
-            string cookie = "", line;
+            string cookie = "", line, accept = "";
             while ((line = c.ReadLine()) != null && line != "")
             {
                 if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
                     length = int.Parse(line.Substring(15).Trim());
                 else if (line.StartsWith("Cookie:", StringComparison.OrdinalIgnoreCase))
                     cookie += line.Substring(7);
+                else if (line.StartsWith("Accept-Encoding:", StringComparison.OrdinalIgnoreCase))
+                    accept = line;
             }
-            if (length > 0)
-                c.ReadBytes(length);
+            string form = length > 0 ? Encoding.UTF8.GetString(c.ReadBytes(length)) : "";
 
             string[] f = request.Split(' ');
             string target = Regex.Replace(f[1], "^http://[^/]*", "");
@@ -62,7 +65,14 @@ namespace ServerStandIn
                 }
             }
             else if (path == "/nateon2007/sms.jsp" && a != null)
-                page = "<script>var freeAmount = \"" + a.smsLeft + "\";</script>";
+            {
+                // The form names the login ticket; without it the page holds no count.
+                string ticket, owner;
+                page = "<html></html>";
+                lock (state)
+                    if (Query(form).TryGetValue("ticket", out ticket) && tickets.TryGetValue(ticket, out owner) && owner == a.id)
+                        page = "<script>var freeAmount = \"" + a.smsLeft + "\";</script>";
+            }
             else if (path == "/servlets/NateonSparrow" && a != null)
             {
                 string to = query.ContainsKey("receivenum") ? query["receivenum"] : "";
@@ -84,6 +94,15 @@ namespace ServerStandIn
                 page = "<span class=\"PopOrn\">" + a.smsLeft + "</span>";
 
             byte[] body = Encoding.UTF8.GetBytes(page ?? "not found");
+            // As a web server does, a page is sent compressed where the request allows it.
+            if (page != null && accept.Contains("gzip"))
+            {
+                MemoryStream packed = new MemoryStream();
+                using (GZipStream gzip = new GZipStream(packed, CompressionMode.Compress))
+                    gzip.Write(body, 0, body.Length);
+                body = packed.ToArray();
+                headers += "Content-Encoding: gzip\r\n";
+            }
             c.Send((page != null ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Type: text/html; charset=utf-8\r\n"
                 + headers + "Content-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
             c.Send(body);
