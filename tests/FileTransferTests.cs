@@ -109,6 +109,19 @@ namespace MateOn.Tests
             return chat.WaitFor("WHSP " + trid + " alice@nate.com FILE REQUEST").Split('|')[2];
         }
 
+        /// <summary>Bob takes alice's offer through the relay; returns his relay connection after ATHC.</summary>
+        Conn TakeOffer(string cookie)
+        {
+            bob.SendCTOC("alice@nate.com", "REQC NEW 127.0.0.1:5000 " + cookie + "\r\n");
+            Assert.Equal(cookie, Request("REQC RES ")[3]);
+            bob.Send("REFR 9 alice@nate.com");
+            string[] refr = bob.WaitFor("REFR").Split(' ');
+            Conn relay = Relay(refr[4]);
+            bob.SendCTOC("alice@nate.com", "REQC FR 127.0.0.1:" + refr[3] + " " + cookie + " " + refr[4] + "\r\n");
+            Assert.Equal("ATHC 0 100", relay.ReadLine());
+            return relay;
+        }
+
         static void SendBlock(Conn relay, int seq, byte[] data, int offset, int count)
         {
             relay.Send(Encoding.UTF8.GetBytes("FILE " + seq + " DATA " + count + "\r\n"));
@@ -147,13 +160,7 @@ namespace MateOn.Tests
             Assert.Equal("9", offer[1]);
             Assert.Single(h.form.fileTransferForm.sendNode.Nodes);
 
-            bob.SendCTOC("alice@nate.com", "REQC NEW 127.0.0.1:5000 " + offer[2] + "\r\n");
-            Assert.Equal(offer[2], Request("REQC RES ")[3]);
-            bob.Send("REFR 9 alice@nate.com");
-            string[] refr = bob.WaitFor("REFR").Split(' ');
-            Conn relay = Relay(refr[4]);
-            bob.SendCTOC("alice@nate.com", "REQC FR 127.0.0.1:" + refr[3] + " " + offer[2] + " " + refr[4] + "\r\n");
-            Assert.Equal("ATHC 0 100", relay.ReadLine());
+            Conn relay = TakeOffer(offer[2]);
             relay.Send("FILE 0 ACC");
             Harness.Wait(300);
             relay.Send("EPT " + offer[2] + " 0\r\n");
@@ -181,14 +188,7 @@ namespace MateOn.Tests
             relay.Close();
             Assert.True(Harness.Pump(() => !receive.IsAlive, 3000));
 
-            string cookie = Offer("e.txt", 2);
-            bob.SendCTOC("alice@nate.com", "REQC NEW 127.0.0.1:5000 " + cookie + "\r\n");
-            Request("REQC RES ");
-            bob.Send("REFR 9 alice@nate.com");
-            string[] refr = bob.WaitFor("REFR").Split(' ');
-            relay = Relay(refr[4]);
-            bob.SendCTOC("alice@nate.com", "REQC FR 127.0.0.1:" + refr[3] + " " + cookie + " " + refr[4] + "\r\n");
-            Assert.Equal("ATHC 0 100", relay.ReadLine());
+            relay = TakeOffer(Offer("e.txt", 2));
             Thread send = Harness.Get<Thread>(SendFile.CURRENT_FILE.network, "receiveThread");
             relay.Close();
             Assert.True(Harness.Pump(() => !send.IsAlive, 3000));
