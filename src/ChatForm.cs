@@ -122,7 +122,7 @@ namespace MateOn {
         /// Status 'X' is shown as the friend logging out. Input is disabled until another status
         /// arrives.
         /// </summary>
-        public void ChageStatus() {
+        public void ChangeStatus() {
             if (friend.status == 'X') {
                 Append("대화상대가 로그아웃하였습니다.");
                 sendTextBox.Enabled = false;
@@ -308,7 +308,7 @@ namespace MateOn {
                 // Acceptance is sent only while the user has not yet chosen, so a second /y does
                 // nothing.
                 if (currentReceiveFile != null && currentReceiveFile.GetStatus() == FileStatus.RECEIVE_USER_NOT_SELECT)
-                    main.network.SendReceiveFIleCommand(currentReceiveFile);
+                    main.network.SendReceiveFileCommand(currentReceiveFile);
                 sendTextBox.Text = "";
                 return true;
             } else if (txt == "/n" || txt == "/ㅜ") {

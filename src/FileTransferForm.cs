@@ -249,7 +249,7 @@ namespace MateOn
 			{
 				if(selectedFile.GetStatus() == FileStatus.RECEIVE_USER_NOT_SELECT)
 				{
-					MainForm.main.network.SendReceiveFIleCommand((ReceiveFile)selectedFile);	
+					MainForm.main.network.SendReceiveFileCommand((ReceiveFile)selectedFile);	
 				}
 			}			
 		}

@@ -477,7 +477,7 @@ namespace MateOn
                             }
                         }
                         if (friend.chatForm != null)
-                            friend.chatForm.ChageStatus();
+                            friend.chatForm.ChangeStatus();
                     }
                 ));
 
@@ -493,7 +493,7 @@ namespace MateOn
                             friend.nick = MainForm.main.GetLocalString((string)obj3);
                             friend.node.Text = friend.GetShowName(MainForm.main.howToFriendNameShow);
                             if (friend.chatForm != null)
-                                friend.chatForm.ChageStatus();
+                                friend.chatForm.ChangeStatus();
                         }
                     }));
                 }

@@ -13,7 +13,7 @@ namespace MateOn
     /// <summary>
     /// Client side of the messenger protocol: a login handshake on one socket, then a session
     /// socket served by a receive thread and a process thread from the base class. Every command
-    /// carries a transaction id taken from trid, which is reset to 1 on each initialize.
+    /// carries a transaction id taken from trid, which is reset to 1 on each Initialize.
     /// </summary>
     public class NetworkHandle : NetworkBase
     {
@@ -24,7 +24,7 @@ namespace MateOn
         public NetworkHandle(NetworkListener listener)
         {
             this.listener = listener;
-            this.initialize();
+            this.Initialize();
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace MateOn
         /// threads are aborted only when syncEvents already exists, because on first construction
         /// no threads have been started yet.
         /// </summary>
-        public void initialize()
+        public void Initialize()
         {
             this.trid = 1;
 
@@ -116,7 +116,7 @@ namespace MateOn
         /// </summary>
         public bool Login(string id, string pw, bool bShadowLogin)
         {
-            this.initialize();
+            this.Initialize();
 
             Socket client = null;
             // The password is lower-cased before hashing, so login is case-insensitive on the
@@ -199,7 +199,7 @@ namespace MateOn
 
                 String[] ss = (String[])chatRequestObject;
 
-                ConntectChat(friend, ss[0], ss[1], ss[2], true);
+                ConnectChat(friend, ss[0], ss[1], ss[2], true);
                 SendINVT(friend, ss[0], ss[1], ss[2]);
 
                 return true;
@@ -220,7 +220,7 @@ namespace MateOn
             SendWithoutLine(socket, message);
         }
 
-        private void ConntectChat(Friend friend, string ip, string port, string ress, bool bRequest)
+        private void ConnectChat(Friend friend, string ip, string port, string ress, bool bRequest)
         {
             try
             {
@@ -311,7 +311,7 @@ namespace MateOn
             return true;
         }
 
-        public void SendReceiveFIleCommand(ReceiveFile receiveFile)
+        public void SendReceiveFileCommand(ReceiveFile receiveFile)
         {
             SendWithoutLine(socket, receiveFile.GetNEWCommand(trid++));
         }
@@ -468,7 +468,7 @@ namespace MateOn
                         tmp = remainData.Split(' ');
                         EventHandler tmpEvent = new EventHandler(delegate(object sender, EventArgs e)
                         {
-                            ConntectChat(friend, tmp[2], tmp[3], tmp[4], false);
+                            ConnectChat(friend, tmp[2], tmp[3], tmp[4], false);
                         });
                         ((MainForm)listener).BeginInvoke(tmpEvent);
                         MainForm.main.soundHandle.SoundPlayRecvChat();

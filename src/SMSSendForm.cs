@@ -210,7 +210,7 @@ namespace MateOn {
 		}
 
 		// returns false if failed
-		private bool GetGookie() {
+		private bool GetCookie() {
 			string url = "";
 			HttpWebRequest req = null;
 			HttpWebResponse res = null;
@@ -448,7 +448,7 @@ namespace MateOn {
 		private void freeCntButton_Click(object sender, EventArgs e) {
 			UpdateProgress("데이터 전송중", 0);
 			UpdateProgress("데이터 전송중", 99);
-			if (GetGookie()) {
+			if (GetCookie()) {
 				if (remainCount == 0)
 					MessageBox.Show("무료 문자가 없습니다.");
 				else

@@ -50,7 +50,7 @@ namespace MateOn.Entity
             else
                 bLunar = false;
             status = 'X';
-            if (isBlock())
+            if (IsBlock())
                 BlockFriendList.Add(this);
             else
                 FriendList.Add(this);
@@ -58,7 +58,7 @@ namespace MateOn.Entity
         }
 
         // 친구가 차단 친구인지 아닌지 리턴(차단 친구이면 true)
-        private bool isBlock()
+        private bool IsBlock()
         {
             return type[2] == '1';
         }

@@ -76,7 +76,7 @@ namespace MateOn.Util
                 if (!File.Exists(file))
                     throw new Exception();
                 // A line missing from the file keeps its default.
-                loadDefaultProperty();
+                LoadDefaultProperty();
                 sr = new StreamReader(file, System.Text.Encoding.GetEncoding(949));
                 string readLine = "";
                 while ((readLine = sr.ReadLine()) != null)
@@ -103,7 +103,7 @@ namespace MateOn.Util
             }
             catch (Exception ex)
             {
-                loadDefaultProperty();
+                LoadDefaultProperty();
             }
             finally
             {
@@ -133,7 +133,7 @@ namespace MateOn.Util
             return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
         }
 
-        private void loadDefaultProperty()
+        private void LoadDefaultProperty()
         {
             for (int i = 0; i < PROPERTY_COUNT; i++)
                 propertyList[i, 2] = propertyList[i, 1];

@@ -80,14 +80,14 @@ namespace MateOn.Util
 
         public void Dispose()
         {
-            releaseCOMObjects();
+            ReleaseCOMObjects();
         }
 
         /// <summary>
         /// Drops the COM player at once instead of waiting for finalization; a later SoundPlay
         /// creates a new one.
         /// </summary>
-        private void releaseCOMObjects()
+        private void ReleaseCOMObjects()
         {
             if (player != null)
             {
