@@ -92,7 +92,7 @@ namespace MateOn {
         /// Runs on the UI thread through Append, with the line to add passed in as sender. Putting
         /// the caret at the end and scrolling to it keeps the newest line in view.
         /// </summary>
-        private void timer1_Tick(object sender, EventArgs e) {
+        private void AddChatLine(object sender, EventArgs e) {
             chatTextBox.Text += (string) sender + "\r\n";
             Microsoft.WindowsCE.Forms.Message m = Microsoft.WindowsCE.Forms.Message.Create(chatTextBox.Handle, EM_LINEFROMCHAR, (IntPtr) (-1), IntPtr.Zero);
             MessageWindow.SendMessage(ref m );
@@ -110,7 +110,7 @@ namespace MateOn {
         private void Append(string str) {
             if (str == "")
                 return;
-            BeginInvoke(new EventHandler(timer1_Tick), new object[] { str, EventArgs.Empty });
+            BeginInvoke(new EventHandler(AddChatLine), new object[] { str, EventArgs.Empty });
         }
         private void Initialize() {
             chatName = friend.GetShowName(main.howToFriendNameShow);

@@ -24,7 +24,7 @@ namespace MateOn
         private bool bQuit;
         private AutoResetEvent invokeSyncProtocolEvent; // invoke 이벤트의 동기화를 위해
 
-        private string ReSendChat;
+        private string resendChat;
 
         public ChatNetworkHandle(Friend friend, string ip, string port)
         {
@@ -57,7 +57,7 @@ namespace MateOn
             if (bQuit)
             {
                 MainForm.main.network.SendINVT(friend, ip, port, ress);
-                ReSendChat = chat;
+                resendChat = chat;
             }
         }
 
@@ -203,10 +203,10 @@ namespace MateOn
                             string[] d = { tmp[2], tmp[3], tmp[4] };
                             listener.NetworkEvent("JOIN", d, null);
                             bQuit = false;
-                            if (ReSendChat != null && ReSendChat != "")
+                            if (resendChat != null && resendChat != "")
                             {
-                                Send(ReSendChat);
-                                ReSendChat = "";
+                                Send(resendChat);
+                                resendChat = "";
                             }
                         }
                         else if (message.StartsWith("USER")) // 기존 입장 

@@ -378,7 +378,7 @@ namespace MateOn
             this.pwTextBox.GotFocus += new System.EventHandler(this.pwTextBox_GotFocus);
             this.id1TextBox.GotFocus += new System.EventHandler(this.idTextBox_GotFocus);
 
-            this.useConnectCheckBox.CheckedChanged += new System.EventHandler(this.useConnectCheckBox_CheckStateChanged);
+            this.useConnectCheckBox.CheckedChanged += new System.EventHandler(this.useConnectCheckBox_CheckedChanged);
 
             this.loginButton.Click += new System.EventHandler(this.loginButton_Click);
             this.loginButton.GotFocus += new System.EventHandler(this.loginButton_GotFocus);
@@ -536,7 +536,7 @@ namespace MateOn
             }
         }
 
-        private void useConnectCheckBox_CheckStateChanged(object sender, EventArgs e)
+        private void useConnectCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             main.useDefaultConnect = useConnectCheckBox.Checked;
         }

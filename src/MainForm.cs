@@ -413,10 +413,10 @@ namespace MateOn
                 // onto the form's thread rather than run on the caller's thread.
                 if (key == "ONST")
                 {
-                    char Status = (char)obj2;
+                    char status = (char)obj2;
                     // The status is stored right away. Only the picture and the menu check marks
                     // wait for the queued StatusChange.
-                    User.LoginUser.status = Status;                    
+                    User.LoginUser.status = status;                    
                     this.BeginInvoke(new EventHandler((sender,e) =>
                     {
                         StatusChange();
@@ -723,10 +723,10 @@ namespace MateOn
                 return;
             }
 
-            Process IE = new Process();
-            IE.StartInfo.FileName = "iexplore.exe";
-            IE.StartInfo.Arguments = friend.GetCYURL();
-            IE.Start();
+            Process browser = new Process();
+            browser.StartInfo.FileName = "iexplore.exe";
+            browser.StartInfo.Arguments = friend.GetCYURL();
+            browser.Start();
 
         }
         private void memoMenu_Click(object sender, EventArgs e)

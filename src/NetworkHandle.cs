@@ -424,7 +424,7 @@ namespace MateOn
 
                 String[] tmp;
                 Friend friend;
-                char friend_status;
+                char oldStatus;
                 if (header.StartsWith(ONST))
                 {
                     tmp = str.Split(' ');
@@ -436,14 +436,14 @@ namespace MateOn
                     friend = Friend.GetFriendByID(tmp[2]);
                     if (friend != null)
                     {
-                        friend_status = friend.status;
+                        oldStatus = friend.status;
                         // An 'F' status is stored as 'X'. The NTFY event's extra argument is true
                         // only when a buddy moves from 'X' to some other status, meaning they came
                         // online.
                         friend.status = (tmp[3][0] == 'F') ? 'X' : tmp[3][0];
 
                         if (header.StartsWith(NTFY))
-                            listener.NetworkEvent(NTFY, friend, friend_status == 'X' && friend.status != 'X');
+                            listener.NetworkEvent(NTFY, friend, oldStatus == 'X' && friend.status != 'X');
                     }
                 }
                 else if (header.StartsWith("RESS"))

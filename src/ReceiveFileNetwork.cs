@@ -21,7 +21,7 @@ namespace MateOn
             this.port = port;
         }
 
-        private void ReceiveFile()
+        private void ReceiveData()
         {
             receiveFile.NetworkEvent("START", null, null);
             
@@ -162,8 +162,8 @@ namespace MateOn
                             string[] tmp = message.Split(' ');
                             if (tmp[2] == "INFO")
                             {
-                                Thread receiveThread = new Thread(ReceiveFile);
-                                receiveThread.Start();
+                                Thread dataThread = new Thread(ReceiveData);
+                                dataThread.Start();
                                 this.receiveThread = null;
                                 Send("FILE 1 START 0 0\r\n");
 

@@ -416,15 +416,15 @@ namespace MateOn {
 
 			UpdateProgress("데이터 전송중", 0);
 			UpdateProgress("데이터 전송중", 99);
-			int isSend = SendSMS(to, from, text);
+			int sendResult = SendSMS(to, from, text);
 			UpdateProgress("데이터 전송중", 100);
 			
 			String str = "";
-			if (isSend == 0)
+			if (sendResult == 0)
 				str = "SMS를 전송에 실패하였습니다.\r\n" + error;
-			else if (isSend == 1)
+			else if (sendResult == 1)
 				str = "SMS를 전송을 하였으나, 확인은 하지 못하였습니다.";
-			else if (isSend == 2)
+			else if (sendResult == 2)
 				str = "SMS를 전송하였습니다.";
 
 			remainLabel.Text = remainCount + " 건";
@@ -471,7 +471,7 @@ namespace MateOn {
 			} catch { }
 		}
 
-		private void previewCheckBox_CheckStateChanged(object sender, EventArgs e) {
+		private void previewCheckBox_CheckedChanged(object sender, EventArgs e) {
 			if (previewCheckBox.Checked)
 				Preview();
 		}
@@ -638,7 +638,7 @@ namespace MateOn {
 			this.previewCheckBox.Size = new System.Drawing.Size(86, 21);
 			this.previewCheckBox.TabIndex = 3;
 			this.previewCheckBox.Text = "미리보기";
-			this.previewCheckBox.CheckedChanged += new System.EventHandler(this.previewCheckBox_CheckStateChanged);
+			this.previewCheckBox.CheckedChanged += new System.EventHandler(this.previewCheckBox_CheckedChanged);
 			// 
 			// remainLabel
 			// 

@@ -20,7 +20,7 @@ namespace MateOn
             this.port = port;
         }
 
-        private void SendFile()
+        private void SendData()
         {
             FileStream fs = null;
             try
@@ -29,8 +29,8 @@ namespace MateOn
                 byte[] data = new byte[4096];
                 fs = new FileStream(sendFile.GetFilename(), FileMode.Open, FileAccess.Read);
                 int seq = 0;
-                int need;
-                while ((need = fs.Read(data, 0, data.Length)) != 0)
+                int readCount;
+                while ((readCount = fs.Read(data, 0, data.Length)) != 0)
                 {
                     // 안해주면 서버가 끊어버릿다.. 흐잌~~
                     Thread.Sleep(500);
@@ -38,17 +38,17 @@ namespace MateOn
                     sb.Append("FILE ");
                     sb.Append(seq++ + " ");
                     sb.Append("DATA ");
-                    sb.Append(need);
+                    sb.Append(readCount);
                     sb.Append("\r\n");
  
                     byte[] first = Encoding.UTF8.GetBytes(sb.ToString());
-                    byte[] send = new byte[first.Length + need];
+                    byte[] send = new byte[first.Length + readCount];
                     Array.Copy(first, 0, send, 0, first.Length);
-                    Array.Copy(data, 0, send, first.Length, need);
+                    Array.Copy(data, 0, send, first.Length, readCount);
 
                     socket.Send(send);
 
-                    progressSize += need;
+                    progressSize += readCount;
                     sendFile.NetworkEvent("ING", null, null);
                 }
                 progressSize = sendFile.GetFileSize();
@@ -123,7 +123,7 @@ namespace MateOn
                                 sendFile.SetStatus(FileStatus.SEND_SENDING);
                                 sendFile.NetworkEvent("START", null, null);
                                 // 실제 데이터 보내고 읽기 스레드
-                                Thread sendThread = new Thread(SendFile);
+                                Thread sendThread = new Thread(SendData);
                                 sendThread.Start();
                             }
                             else if (tmp[2] == "END")

@@ -53,33 +53,33 @@ namespace MateOn.Entity {
         /// </summary>
         public static void Sort() {
             int size = GroupList.Count;
-            List<Group> l = new List<Group>();
+            List<Group> sorted = new List<Group>();
             for (int i = 0; i < size; i++) {
-                Group loc = null;
+                Group smallest = null;
                 foreach (Group f in GroupList) {
                     Group tmp = f;
-                    if (loc == null)
-                        loc = tmp;
+                    if (smallest == null)
+                        smallest = tmp;
                     else {
-                        if (loc.name.CompareTo(tmp.name) > 0) {
-                            loc = tmp;
+                        if (smallest.name.CompareTo(tmp.name) > 0) {
+                            smallest = tmp;
                         }
                     }
                 }
-                GroupList.Remove(loc);
-                l.Add(loc);
+                GroupList.Remove(smallest);
+                sorted.Add(smallest);
 
             }
             //기타 그룹은 항상 제일 아래에 위치.
-            foreach (Group fgroup in l) {
+            foreach (Group fgroup in sorted) {
                 Group group = (Group) fgroup;
                 if (group.name == "기타") {
-                    l.Remove(group);
-                    l.Add(group);
+                    sorted.Remove(group);
+                    sorted.Add(group);
                     break;
                 }
             }
-            GroupList = l;
+            GroupList = sorted;
         }
     }
 }

@@ -69,12 +69,12 @@ namespace MateOn.Util
             FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] b = new byte[fs.Length];
 
-            int need = 0;
+            int readCount = 0;
             do
             {
-                need += fs.Read(b, need, b.Length - need);
+                readCount += fs.Read(b, readCount, b.Length - readCount);
             }
-            while (b.Length > need);
+            while (b.Length > readCount);
             fs.Close();
 
             MemoryStream ms = new MemoryStream(b);
