@@ -96,10 +96,9 @@ namespace MateOn {
             chatTextBox.Text += (string) sender + "\r\n";
             Microsoft.WindowsCE.Forms.Message m = Microsoft.WindowsCE.Forms.Message.Create(chatTextBox.Handle, EM_LINEFROMCHAR, (IntPtr) (-1), IntPtr.Zero);
             MessageWindow.SendMessage(ref m );
-            int i = (int) (IntPtr) m.Result;
+            int i = (int) m.Result;
             m = Microsoft.WindowsCE.Forms.Message.Create(chatTextBox.Handle, EM_LINEINDEX, (IntPtr) (i + 1), IntPtr.Zero );
             MessageWindow.SendMessage(ref m );
-            int c = (int) (IntPtr) m.Result;
             chatTextBox.Select(chatTextBox.Text.Length - 1, 0);
             chatTextBox.ScrollToCaret();
         }
@@ -138,8 +137,7 @@ namespace MateOn {
             // the participant list never holds an id twice.
             if (command == "JOIN" || command == "USER") {
                 string[] strs = (string[])obj2;
-                Friend friend;
-                friend = Friend.GetFriendByID(strs[0]);
+                Friend friend = Friend.GetFriendByID(strs[0]);
 
                 foreach (object o in chattingList) {
                     if (o is Friend && strs[0] == ((Friend)o).id) {

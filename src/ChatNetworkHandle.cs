@@ -151,8 +151,7 @@ namespace MateOn
             {
                 while (true)
                 {
-                    int count;
-                    count = socket.Receive(recvByte);
+                    int count = socket.Receive(recvByte);
 
                     // 서버가 연결을 끊었다.
                     if (count == 0)
@@ -248,9 +247,8 @@ namespace MateOn
                                 if (tmp[4].StartsWith("REQUEST")) // 파일 요청
                                 {
                                     string[] tmp2 = tmp[4].Split('|');
-                                    ReceiveFile f;
                                     int startIndex = tmp2[0].LastIndexOf("%09");
-                                    f = new ReceiveFile(tmp2[0].Substring(startIndex +3), friend);
+                                    ReceiveFile f = new ReceiveFile(tmp2[0].Substring(startIndex +3), friend);
                                     f.SetFileSize(int.Parse(tmp2[1]));
                                     f.SetSSCookie(tmp2[2]);
                                     f.NetworkEvent("REQUEST", null, null);

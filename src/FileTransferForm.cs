@@ -219,16 +219,13 @@ namespace MateOn
 		#region public void SetValue(TransferFile transferFile, string cmd)
 		public void SetValue(TransferFile transferFile, string cmd)
 		{
-			EventHandler eh;
 			if(cmd == "ING")
 			{
-		    eh = new EventHandler(delegate(object sender, EventArgs ea) {this.ChangeProgress(transferFile);});
-		    this.BeginInvoke(eh);
+		    this.BeginInvoke(new EventHandler(delegate(object sender, EventArgs ea) {this.ChangeProgress(transferFile);}));
 			}
 			else
 			{
-		    eh = new EventHandler(delegate(object sender, EventArgs ea) {this.ChangeStatus(transferFile);});
-		    this.BeginInvoke(eh);
+		    this.BeginInvoke(new EventHandler(delegate(object sender, EventArgs ea) {this.ChangeStatus(transferFile);}));
 			}
 		}
 		#endregion

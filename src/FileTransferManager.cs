@@ -41,13 +41,12 @@ namespace MateOn
         /// </summary>
         public void AddReceiveFile(ReceiveFile file)
         {
-            EventHandler tmpEvent = new EventHandler(delegate(object sender, EventArgs ea)
+            main.BeginInvoke(new EventHandler(delegate(object sender, EventArgs ea)
             {
                 receiveFileList.Add(file);
                 main.fileTransferForm.receiveNode.Nodes.Add(file.GetNode());
                 main.fileTransferForm.receiveNode.Expand();
-            });
-            main.BeginInvoke(tmpEvent);
+            }));
         }
 
         public void RemoveReceiveFile(ReceiveFile file)
@@ -61,19 +60,16 @@ namespace MateOn
         /// </summary>
         public TransferFile GetFileBySSCookie(string sscookie)
         {
-            TransferFile tmpFile;
             foreach (TransferFile file in sendFileList)
             {
-                tmpFile=file;
-                if (tmpFile.GetSSCookie() == sscookie)
-                    return tmpFile;
+                if (file.GetSSCookie() == sscookie)
+                    return file;
             }
 
             foreach(TransferFile file in receiveFileList)
             {
-                tmpFile=file;
-                if(tmpFile.GetSSCookie()==sscookie)
-                    return tmpFile;
+                if(file.GetSSCookie()==sscookie)
+                    return file;
             }
             return null;
         }

@@ -54,9 +54,6 @@ namespace MateOn
                     return;
                 MessageBox.Show(e.Message);
             }
-            finally
-            {
-            }
         }
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace MateOn
 
         private void ChatRequest(Friend friend)
         {
-            bool result = network.ChatRequest(friend);
+            network.ChatRequest(friend);
         }
 
         private void LoginSuccess()
@@ -427,7 +427,7 @@ namespace MateOn
                     this.BeginInvoke(new EventHandler((sender, e) =>
                     {
                         bool isLogin = (bool)obj3;
-                        if ((bool)obj3)
+                        if (isLogin)
                             soundHandle.SoundPlayBuddyLogin();
                             
                         Friend friend = (Friend)obj2;

@@ -86,7 +86,7 @@ namespace MateOn
                 socket.Send(data);
                 // The memo body is followed by a single space byte (32) in place of the CRLF that
                 // Send adds.
-                socket.Send(new byte[] { (byte)32 });
+                socket.Send(new byte[] { 32 });
             }
             catch
             {

@@ -254,7 +254,7 @@ namespace MateOn
         /// </summary>
         public string GetDate()
         {
-            DateTime now = new DateTime(DateTime.Now.Ticks);
+            DateTime now = DateTime.Now;
             String date = "" + now.Year;
             date += GetDate(now.Month);
             date += GetDate(now.Day);
@@ -376,13 +376,10 @@ namespace MateOn
             StringBuilder buffer = new StringBuilder(len);
 
             // One Random serves every call, so groups made in quick succession differ.
-            Random rnd = random;
-
             for (int i = 0; i < len; i++)
             {
-                int next = rnd.Next();
-                int tmp = next % 16;
-                // rnd.Next() is never negative, so this branch does not change the result. Each
+                int tmp = random.Next() % 16;
+                // random.Next() is never negative, so this branch does not change the result. Each
                 // digit is in the range 0 to 15.
                 if (tmp < 0)
                     tmp *= -1;
@@ -449,8 +446,7 @@ namespace MateOn
                 else if (header.StartsWith("RESS"))
                 {
                     tmp = str.Split(' ');
-                    String[] ret = { tmp[2], tmp[3], tmp[4] };
-                    chatRequestObject = ret;
+                    chatRequestObject = new String[] { tmp[2], tmp[3], tmp[4] };
                     // Wakes the thread blocked in OfflineResearch or ChatRequest.
                     syncEvents.invokeSyncProtocolEvent.Set();
 
@@ -466,11 +462,10 @@ namespace MateOn
                     {
 
                         tmp = remainData.Split(' ');
-                        EventHandler tmpEvent = new EventHandler(delegate(object sender, EventArgs e)
+                        ((MainForm)listener).BeginInvoke(new EventHandler(delegate(object sender, EventArgs e)
                         {
                             ConnectChat(friend, tmp[2], tmp[3], tmp[4], false);
-                        });
-                        ((MainForm)listener).BeginInvoke(tmpEvent);
+                        }));
                         MainForm.main.soundHandle.SoundPlayRecvChat();
                     }
                     else if (receivedString.IndexOf("IMSG") != -1)
@@ -555,11 +550,10 @@ namespace MateOn
                 }
                 else if (header.StartsWith("KILL"))
                 {
-                    EventHandler tmpEvent = new EventHandler(delegate(object sender, EventArgs e)
+                    ((MainForm)listener).BeginInvoke(new EventHandler(delegate(object sender, EventArgs e)
                     {
                         MainForm.main.Kill();
-                    });
-                    ((MainForm)listener).BeginInvoke(tmpEvent);
+                    }));
                 }
                 else if (header.StartsWith("PNAK")) { }
                 else if (header.StartsWith("REFR"))
@@ -673,7 +667,6 @@ namespace MateOn
             {
                 throw new Exception("로그인 실패");
             }
-            finally { }
         }
 
         private void ProcessCONF()
@@ -687,7 +680,7 @@ namespace MateOn
                 // block that follows. That block is read in full so the stream stays aligned with
                 // the protocol.
                 int len = int.Parse(str.Substring(str.LastIndexOf(' ')).Trim());
-                str = ReceiveDataCount(socket, len);
+                ReceiveDataCount(socket, len);
 
                 listener.NetworkEvent(CONF, null, null);
             }
@@ -695,7 +688,6 @@ namespace MateOn
             {
                 throw new Exception(CONF);
             }
-            finally { }
         }
 
         /// <summary>
@@ -719,7 +711,7 @@ namespace MateOn
                     String[] tmp = str.Split(' ');
                     if (tmp.Length == 4)
                         break;
-                    Friend friend = new Friend(tmp);
+                    new Friend(tmp);
                     if (int.Parse(tmp[2]) == int.Parse(tmp[3]) - 1)
                         break;
                 }
@@ -748,7 +740,6 @@ namespace MateOn
             {
                 throw new Exception(LIST);
             }
-            finally { }
         }
 
         private void ProcessGLST()
@@ -808,14 +799,13 @@ namespace MateOn
             {
                 char chNewStatus = bShadowLogin ? 'X' : 'O';
                 Send(socket, "ONST " + trid++ + " "+ chNewStatus+" 0");
-                string str = ReceiveLine(socket);
+                ReceiveLine(socket);
                 listener.NetworkEvent(ONST, null, null);
             }
             catch
             {
                 throw new Exception(ONST);
             }
-            finally { }
         }
     }
 }

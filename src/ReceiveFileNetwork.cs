@@ -86,16 +86,13 @@ namespace MateOn
             }
             catch (Exception e)
             {
-#region "FAIL"
                 if (bDisposing)
                     return;
                 receiveFile.NetworkEvent("FAIL", null, null);
-                EventHandler eventhandler = delegate(object sender, EventArgs ea)
+                MainForm.main.BeginInvoke(new EventHandler(delegate(object sender, EventArgs ea)
                 {
                     MessageBox.Show(e.Message);
-                };
-                MainForm.main.BeginInvoke(eventhandler);
-#endregion
+                }));
             }
             finally
             {
@@ -116,8 +113,7 @@ namespace MateOn
             {
                 while (true)
                 {
-                    int count;
-                    count = socket.Receive(recvByte);
+                    int count = socket.Receive(recvByte);
 
                     // 상대방이 연결을 끊었다.
                     if (count == 0)

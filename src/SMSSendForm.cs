@@ -84,7 +84,7 @@ namespace MateOn {
 
 			byte[] buf = new byte[4096];
 			WebHeaderCollection hc;
-			int n = 0,  total = 0;
+			int n = 0;
 			StringBuilder sb = null;
 
 			int succCnt = 0;
@@ -126,13 +126,10 @@ namespace MateOn {
 
 				res = (HttpWebResponse)req.GetResponse();
 				stm = res.GetResponseStream();
-				n = 0;
-				total = 0;
 
 				ms = new System.IO.MemoryStream();
 				while ((n = stm.Read(buf, 0, buf.Length)) != 0) {
 					ms.Write(buf, 0, n);
-					total += n;
 				}
 				byte[] data = ms.ToArray();
 				string str = Encoding.UTF8.GetString(data, 0, data.Length);
@@ -170,13 +167,10 @@ namespace MateOn {
 
 				res = (HttpWebResponse)req.GetResponse();
 				stm = res.GetResponseStream();
-				n = 0;
-				total = 0;
 
 				ms = new System.IO.MemoryStream();
 				while ((n = stm.Read(buf, 0, buf.Length)) != 0) {
 					ms.Write(buf, 0, n);
-					total += n;
 				}
 				data = ms.ToArray();
 				str = Encoding.UTF8.GetString(data, 0, data.Length);
@@ -219,7 +213,7 @@ namespace MateOn {
 
 			byte[] buf = new byte[4096];
 			WebHeaderCollection hc, respHc;
-			int n = 0, total = 0;
+			int n = 0;
 			StringBuilder sb = null;
 
 			try {
@@ -255,13 +249,10 @@ namespace MateOn {
 				// end cookie
 
 				stm = res.GetResponseStream();
-				n = 0;
-				total = 0;
 
 				ms = new System.IO.MemoryStream();
 				while ((n = stm.Read(buf, 0, buf.Length)) != 0) {
 					ms.Write(buf, 0, n);
-					total += n;
 				}
 				byte[] data = ms.ToArray();
 				string str = Encoding.UTF8.GetString(data, 0, data.Length);
@@ -298,13 +289,10 @@ namespace MateOn {
 
 				res = (HttpWebResponse)req.GetResponse();
 				stm = res.GetResponseStream();
-				n = 0;
-				total = 0;
 
 				ms = new System.IO.MemoryStream();
 				while ((n = stm.Read(buf, 0, buf.Length)) != 0) {
 					ms.Write(buf, 0, n);
-					total += n;
 				}
 				data = ms.ToArray();
 				str = Encoding.UTF8.GetString(data, 0, data.Length);

@@ -77,8 +77,7 @@ namespace MateOn
             {
                 while (true)
                 {
-                    int count;
-                    count = socket.Receive(recvByte);
+                    int count = socket.Receive(recvByte);
 
                     // 상대방이 연결을 끊었다.
                     if (count == 0)

@@ -70,9 +70,9 @@ namespace MateOn.Entity
             else if (howToNickShow == 1)
                 return nick;
             else if (howToNickShow == 2)
-                return name + " " + id + "";
+                return name + " " + id;
             else if (howToNickShow == 3)
-                return name + " " + nick + "";
+                return name + " " + nick;
             else
                 return name;
         }

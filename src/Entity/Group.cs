@@ -56,13 +56,12 @@ namespace MateOn.Entity {
             List<Group> sorted = new List<Group>();
             for (int i = 0; i < size; i++) {
                 Group smallest = null;
-                foreach (Group f in GroupList) {
-                    Group tmp = f;
+                foreach (Group group in GroupList) {
                     if (smallest == null)
-                        smallest = tmp;
+                        smallest = group;
                     else {
-                        if (smallest.name.CompareTo(tmp.name) > 0) {
-                            smallest = tmp;
+                        if (smallest.name.CompareTo(group.name) > 0) {
+                            smallest = group;
                         }
                     }
                 }
@@ -71,8 +70,7 @@ namespace MateOn.Entity {
 
             }
             //기타 그룹은 항상 제일 아래에 위치.
-            foreach (Group fgroup in sorted) {
-                Group group = (Group) fgroup;
+            foreach (Group group in sorted) {
                 if (group.name == "기타") {
                     sorted.Remove(group);
                     sorted.Add(group);

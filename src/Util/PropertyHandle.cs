@@ -34,13 +34,13 @@ namespace MateOn.Util
         private void AssignVariable()
         {
             main.defaultURL = propertyList[0, 2];
-            main.useDefaultConnect = propertyList[1, 2].ToLower() == "true" ? true : false;
+            main.useDefaultConnect = propertyList[1, 2].ToLower() == "true";
             main.id1 = propertyList[2, 2];
             main.id2 = propertyList[3, 2];
             main.pw = Unprotect(propertyList[4, 2]);
             main.howToFriendNameShow = int.Parse(propertyList[5, 2]);
             main.howToGrouping = int.Parse(propertyList[6, 2]);
-            main.soundPlay = propertyList[7, 2].ToLower() == "on" ? true : false;
+            main.soundPlay = propertyList[7, 2].ToLower() == "on";
             main.loginIP = propertyList[9, 2];
             //FontSize
             try
@@ -55,7 +55,7 @@ namespace MateOn.Util
 
         private void AssignPropertyValue()
         {
-            propertyList[0, 2] = main.defaultURL; ;
+            propertyList[0, 2] = main.defaultURL;
             propertyList[1, 2] = main.useDefaultConnect ? "true" : "false";
             propertyList[2, 2] = main.id1;
             propertyList[3, 2] = main.id2;
