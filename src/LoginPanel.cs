@@ -289,7 +289,7 @@ namespace MateOn
             this.versionLabel.Location = new System.Drawing.Point(0, 6);
             this.versionLabel.Name = "versionLabel";
             this.versionLabel.Size = new System.Drawing.Size(147, 25);
-            this.versionLabel.Text = "v0.14";
+            this.versionLabel.Text = main.Version;
 
             this.programLabel.Dock = System.Windows.Forms.DockStyle.Left;
             this.programLabel.Location = new System.Drawing.Point(0, 0);

@@ -589,7 +589,7 @@ namespace MateOn
         {
             try
             {
-                Send(client, "PVER " + trid++ + " 3.871 3.0");
+                Send(client, "PVER " + trid++ + " " + VER + " 3.0");
                 String str = ReceiveTotal(client);
                 if (str.StartsWith(PVER))
                 {
@@ -657,7 +657,7 @@ namespace MateOn
                 else
                     encPW = pw + id;
                 String str = MD5HashCrypt(encPW).ToLower();
-                Send(socket, "LSIN " + trid++ + " " + id + " " + str + " MD5 3.871 UTF8");
+                Send(socket, "LSIN " + trid++ + " " + id + " " + str + " MD5 " + VER + " UTF8");
                 str = ReceiveTotal(socket);
                 tmp = str.Split(' ');
                 User user = new User(tmp, isOffline);
