@@ -103,8 +103,10 @@ namespace ServerStandIn
                 body = packed.ToArray();
                 headers += "Content-Encoding: gzip\r\n";
             }
+            // Reached as a proxy, it says so in Proxy-Connection as well: Mono reads only that one
+            // and would otherwise send its next request on this closed connection.
             c.Send((page != null ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Type: text/html; charset=utf-8\r\n"
-                + headers + "Content-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                + headers + "Content-Length: " + body.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n");
             c.Send(body);
             c.Close();
         }
