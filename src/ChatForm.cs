@@ -252,7 +252,7 @@ namespace MateOn {
                 } else if (c == "END") {
                     Append("** " + rf.GetFilename() + " 받기를 완료하였습니다.");
                 } else if (c == "CANCEL") {
-                    Append("** 상대방이 " + ((TransferFile ) obj3).GetFilename() + " 파일 보내기를 취소하였습니다.");
+                    Append("** 상대방이 " + rf.GetFilename() + " 파일 보내기를 취소하였습니다.");
                 }
                 // Every RECEIVE event replaces the pending file, so /y and /n always act on the
                 // latest one.

@@ -19,10 +19,10 @@ namespace MateOn.Util
             this.main = main;
 
             StatusImage = new Bitmap[4];
-            StatusImage[0] = GetImage("bi.png"); // bi.png
-            StatusImage[1] = GetImage("bi2.png"); // bi2.png
-            StatusImage[2] = GetImage("bi3.png"); // bi3.png
-            StatusImage[3] = GetImage("bi4.png"); // bi4.png
+            StatusImage[0] = GetImage("bi.png");
+            StatusImage[1] = GetImage("bi2.png");
+            StatusImage[2] = GetImage("bi3.png");
+            StatusImage[3] = GetImage("bi4.png");
 
             FriendTreeImageList = new ImageList();
             FriendTreeImageList.Images.Add(StatusImage[0]);
