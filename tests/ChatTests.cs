@@ -107,6 +107,20 @@ namespace MateOn.Tests
         }
 
         [Fact]
+        public void TheChatBoxEndsAboveTheInputRowOnceTheWindowIsActivated()
+        {
+            using (RawChat chat = StartChat())
+            {
+                Form form = friend.chatForm;
+                typeof(Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+                TextBox box = ChatText(friend);
+                Panel input = Harness.Get<Panel>(form, "panel4");
+                int boxBottom = form.PointToClient(box.Parent.PointToScreen(new System.Drawing.Point(0, box.Bottom))).Y;
+                Assert.True(boxBottom <= form.PointToClient(input.Parent.PointToScreen(input.Location)).Y);
+            }
+        }
+
+        [Fact]
         public void ChatCommandsHelpListClearAndSave()
         {
             using (RawChat chat = StartChat())

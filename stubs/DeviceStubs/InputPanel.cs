@@ -1,7 +1,7 @@
 // Stand-in for the handheld's Microsoft.WindowsCE.Forms library: only the members MateOn calls.
-// There is no soft keyboard here, so it never comes up: Enabled stays false and EnabledChanged is
-// never raised. VisibleDesktop is the active form's client area, since forms are windows rather
-// than the whole screen.
+// There is no soft keyboard here, so it never comes up: Enabled reads false, and setting it only
+// raises EnabledChanged, so the forms lay themselves out as with the keyboard down. VisibleDesktop
+// is the active form's client area, since forms are windows rather than the whole screen.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -10,12 +10,16 @@ namespace Microsoft.WindowsCE.Forms
 {
     public class InputPanel
     {
-        public event EventHandler EnabledChanged { add { } remove { } }
+        public event EventHandler EnabledChanged;
 
         public bool Enabled
         {
             get { return false; }
-            set { }
+            set
+            {
+                if (EnabledChanged != null)
+                    EnabledChanged(this, EventArgs.Empty);
+            }
         }
 
         public Rectangle VisibleDesktop
